@@ -1,0 +1,106 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class AchievementManager
+{
+	Dictionary<string, BetterList<Achievement>>		_as = new Dictionary<string, BetterList<Achievement>>();
+	Dictionary<string, object>						_rt = new Dictionary<string, object>();
+
+	SSTools.CallbackArg								_unlockCallback;
+
+	static AchievementManager						_instance = null;
+
+	AchievementManager ()
+	{
+	}
+
+	public static AchievementManager Instance
+	{
+		get { 
+			if (_instance == null)
+				_instance = new AchievementManager(); 
+			return (_instance);
+		}
+	}
+
+	public SSTools.CallbackArg UnlockCallback
+	{
+		set {
+			_unlockCallback = value;
+		}
+	}
+
+	public void Add (Achievement a)
+	{
+		if (a.Unlocked) {
+			return ;
+		}
+
+		BetterList<Achievement>				l = null;
+		for (int n = 0; n < a.Keys.Length; n++)
+		{
+			string			key = a.Keys[n];
+
+			if (_as.ContainsKey (key))
+				l = _as [key];
+			else {
+				l = new BetterList<Achievement>();
+				_as.Add (key, l);
+			}
+
+			InitializeAchievement (a, key);
+			if (!a.Unlocked)
+				l.Add (a);
+		}
+	}
+
+	public void Report (string key, object args)
+	{
+		// Track whatever is needed for initialization
+		ReportTrack(key, args);
+
+		// Now report that to the given achievements
+		if (_as.ContainsKey(key)) {
+			BetterList<Achievement>		l = _as [key];
+			for (int i = 0; i < l.Count; i++) {
+				l[i].Report(key, args);
+				if (_unlockCallback != null)
+				{
+					if (l[i].Unlocked)
+						_unlockCallback(l[i]);
+				}
+			}
+		}
+	}
+
+	void ReportTrack (string key, object args)
+	{
+		if (_rt.ContainsKey(key))
+			_rt[key] = args;
+		else
+			_rt.Add(key, args);
+	}
+
+	void InitializeAchievement (Achievement a, string key)
+	{
+		if (_rt.ContainsKey(key))
+			a.Initialize (key, _rt [key]);
+	}
+
+	public System.Collections.IDictionary Serialize ()
+	{
+		return _rt;
+	}
+
+	public void DeSerialize (System.Collections.IDictionary d)
+	{
+		if (d == null)
+			return ;
+
+		_rt.Clear ();
+		foreach (string key in d.Keys) {
+			_rt.Add (key, d [key]);
+		}
+	}
+}

@@ -1,0 +1,77 @@
+using UnityEngine;
+
+public class AdOffers
+{
+	protected string			_userid;
+	protected bool				_init = false;
+	protected int				_totalCredits = 0;
+
+	protected SSTools.CallbackArg	_onVideoSuccess;
+	protected SSTools.Callback		_onVideoFailed;
+	protected SSTools.CallbackArg	_onWallCompleted;
+	protected SSTools.CallbackArg	_onAvailabilityChanged;
+
+	public bool IsInitialized ()
+	{
+		return (_init);
+	}
+
+	public virtual void Initialize (string userid, SSTools.CallbackArg onAvailabilityChanged = null)
+	{
+		_userid = userid;
+		_onAvailabilityChanged = onAvailabilityChanged;
+	}
+
+	public virtual void UnInitialize ()
+	{
+		_onAvailabilityChanged = null;
+	}
+
+	public virtual bool IsVideoReady ()
+	{
+		return (false);
+	}
+
+	public virtual void ShowVideo (SSTools.CallbackArg success, SSTools.Callback fail)
+	{
+		_onVideoSuccess = success;
+		_onVideoFailed = fail;
+	}
+
+	public virtual bool IsWallReady ()
+	{
+		return (false);
+	}
+
+	public virtual void ShowWall (SSTools.CallbackArg onCompleted)
+	{
+		_onWallCompleted = onCompleted;
+	}
+
+	public virtual void OnPause (bool pause)
+	{
+	}
+
+	public virtual string GetDefaultUserId ()
+	{
+		return (null);
+	}
+
+	public virtual void Tick ()
+	{
+	}
+
+	public virtual int GetTotalCredits ()
+	{
+		return (_totalCredits);
+	}
+
+	public virtual string GetProviderId ()
+	{
+		return ("adxp");
+	}
+
+	public virtual void SetUserId (string userid)
+	{
+	}
+}

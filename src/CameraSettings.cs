@@ -1,0 +1,10 @@
+/*
+ * Holds one height ratio, 0.5 by default, set per object.
+ */
+using UnityEngine;
+using SSTools;
+
+public class CameraSettings : MonoBehaviour 
+{
+  public float HeightRatio = 0.5f;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ExtractChildObjects : MonoBehaviour
+{
+    public GameObject MainObject;
+    public GameObject[] Objects;
+
+}

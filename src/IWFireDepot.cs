@@ -1,0 +1,11 @@
+/*
+ * Represents the fire station as a placeable asset with no behaviour beyond IWAsset.
+ */
+using UnityEngine;
+
+public class IWFireDepot : IWAsset
+{
+    public IWFireDepot()
+    {
+    }
+}

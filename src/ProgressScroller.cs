@@ -1,0 +1,99 @@
+using UnityEngine;
+using System;
+using SSTools;
+
+public class ProgressScroller : MonoBehaviour 
+{
+    public UILabel ActiveValue;
+    public UISlider Progress;
+    public int ProgressBegin;
+    public int ProgressEnd;
+    public int ValueBegin;
+    public int ValueEnd;
+    public float Duration = 5.0f;
+    public float StepDuration = 0.25f;
+    public bool ShowSign = false;
+
+    protected int _current;
+    protected vp_Timer _timer;
+    protected int _step;
+    protected TweenScale _tws;
+    protected bool _init = false;
+
+    Callback _onCompleted;
+
+    public void Awake()
+    {
+        Init();
+    }
+
+    void Init()
+    {
+        if ( _init )
+            return;
+        _init = true;
+        if ( ReferenceEquals( ActiveValue, null ) )
+            ActiveValue = GetComponent<UILabel>();
+        ActiveValue.text = string.Empty;
+        _tws = ActiveValue.GetComponent<TweenScale>();
+    }
+
+    public void PlayProgress( Callback completed =null)
+    {
+        Init();
+        _onCompleted = completed;
+        int inc = ValueEnd - ValueBegin;
+        int tosteps = Mathf.RoundToInt( Duration / StepDuration );
+        _tws.duration = StepDuration;
+        _step = Mathf.Clamp( Mathf.CeilToInt( inc/ (float)tosteps ), 1, int.MaxValue );
+        if ( inc < 0 )
+            _step = -_step;
+        _current = ValueBegin;
+        int count = Mathf.CeilToInt( inc / ( float )( _step ) );
+        if ( count == 0 )
+            ActiveValue.text = ( ShowSign ? (_current >= 0 ? "+" : "-") : string.Empty )+ _current.ToString();
+        else
+            _timer = vp_Timer.In( StepDuration, OnStepCompleted, count, StepDuration );
+    }
+
+    void OnStepCompleted()
+    {
+        _current += _step;
+        if ( _current > ValueEnd )
+            _current = ValueEnd;
+        ActiveValue.text = ( ShowSign ? ( _current >= 0 ? "+" : "-" ) : string.Empty ) + _current.ToString();
+        UpdateProgress();
+
+        _tws.ResetToBeginning();
+        _tws.PlayForward();
+
+        if ( _current == ValueEnd )
+        {
+            if ( _onCompleted != null )
+            {
+                _onCompleted();
+                _onCompleted = null;
+            }
+        }
+    }
+
+    public void Reset()
+    {
+        _current = 0;
+        ValueBegin = 0;
+        ValueEnd = 0;
+        ActiveValue.text = string.Empty;
+        _tws.ResetToBeginning();
+        if ( Progress)
+            Progress.value = Mathf.Clamp01(( float )( ProgressBegin + _current ) / ( float )ProgressEnd);
+    }
+
+    protected virtual void UpdateProgress()
+    {
+        if ( !Progress )
+            return;
+        if ( ProgressEnd == 0 )
+            return;
+        Progress.value = Mathf.Clamp01( ( float )( ProgressBegin + _current ) / ( float )ProgressEnd );
+    }
+}
