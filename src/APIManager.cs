@@ -222,6 +222,7 @@ public class APIManager : MonoBehaviour
                 }
                 else
                 {
+                    res["status"] = "fail";
                     res.Add("error", "errNoFunds");
                 }
                 res.Add("funds", Funds);
@@ -250,6 +251,7 @@ public class APIManager : MonoBehaviour
                 }
                 else
                 {
+                    res["status"] = "fail";
                     res.Add("error", "errNoFunds");
                 }
                 res.Add("funds", Funds);

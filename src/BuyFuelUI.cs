@@ -7,7 +7,7 @@
  */
 using System;
 using UnityEngine;
-using SSTools;
+using static SSTools;
 
 public class BuyFuelUI : MonoBehaviour 
 {

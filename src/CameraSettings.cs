@@ -2,7 +2,6 @@
  * Holds one height ratio, 0.5 by default, set per object.
  */
 using UnityEngine;
-using SSTools;
 
 public class CameraSettings : MonoBehaviour 
 {

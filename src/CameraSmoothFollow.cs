@@ -6,7 +6,6 @@
  * Reset snaps the camera into place.
  */
 using UnityEngine;
-using SSTools;
 
 public class CameraSmoothFollow : MonoBehaviour {
 

@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 using System;
-using SSTools;
 
 public class CarGameManager : GameManager
 {

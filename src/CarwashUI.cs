@@ -5,7 +5,7 @@
  * presses until the next Show.
  */
 using UnityEngine;
-using SSTools;
+using static SSTools;
 
 public class CarwashUI : MonoBehaviour 
 {

@@ -4,7 +4,6 @@
  * moves the volume toward the target set by SetSoundVolume.
  */
 using UnityEngine;
-using SSTools;
 
 public class DepotConfigurator : MonoBehaviour 
 {

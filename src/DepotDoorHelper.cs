@@ -2,7 +2,6 @@
  * Looks up the parent IWDepot at Start; the door open and door closed handlers are empty.
  */
 using UnityEngine;
-using SSTools;
 
 public class DepotDoorHelper : MonoBehaviour 
 {

@@ -3,7 +3,6 @@
  * Load and unload swap the loaded and empty grapple models and play the grab sound.
  */
 using UnityEngine;
-using SSTools;
 
 public class DepotGrappleHelper : MonoBehaviour 
 {

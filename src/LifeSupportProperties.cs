@@ -28,7 +28,7 @@ public class LifeSupportProperties : MonoBehaviour
     get
     {
       // Looked up on first use and cached, so both accessors share one player reference.
-      if (this._local == (Object) null)
+      if (this._local == null)
         this._local = LocalPlayer.Instance();
       if (this.ID != 0)
         return this._local.IsItem(this.ID);
@@ -36,7 +36,7 @@ public class LifeSupportProperties : MonoBehaviour
     }
     set
     {
-      if (this._local == (Object) null)
+      if (this._local == null)
         this._local = LocalPlayer.Instance();
       // Zero and negative IDs, including the default -1, are never passed to AddItem or
       // RemoveItem.

@@ -375,7 +375,7 @@ public class MenuGameManager : MonoBehaviour
         if(r.IsResponseSuccess())
         {
             _local.TotalMileage += s.Distance;
-            pro.StatSerial = SSTools.GetDictInt("serial", r.Dict);
+            pro.StatSerial = SSTools.GetDictInt("statserial", r.Dict);
             pro.RemoveStats(s);
             _local.ServerSaved = true;
             _local.Save(_data);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using SSTools;
+using static SSTools;
 
 /// <summary>
 /// <para>
@@ -88,7 +88,7 @@ public class RewardUI : MonoBehaviour
         if ( nbooster > 0 )
             BoosterReward.text = "[ff0000]BONUS![-][FFFF00] " + nbooster + " minute credit booster received![-]";
         else
-            BoosterReward.text = "[FFFF00]credit booster remaining "+(activebooster - time).FormatTime() + "![-]";
+            BoosterReward.text = "[FFFF00]credit booster remaining "+SSTools.FormatTime(activebooster - time) + "![-]";
 
         Tag t = Emergency.GetComponent<Tag>();
         if ( pod != null )

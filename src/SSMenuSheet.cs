@@ -80,7 +80,7 @@ public class SSMenuSheet : MenuSheet
     public void OnAddFundsBtn()
     {
         int adValue = APIManager.Instance.Booster ? _local.AdValue*2 : _local.AdValue;
-        AddFunds.Show(adValue, _local.Ads.IsRewardedVideoReady(), OnFundsIapCallback, OnFundsAdCallback);
+        AddFunds.Show(adValue, _local.Ads.IsRewardedVideoReady(), OnFundsIapCallback, OnFundsAdCallback, null);
     }
 
     private void OnFundsIapCallback(object args)

@@ -1,0 +1,207 @@
+// Typed commands and the text screen: the host's side of input (NGUI clicks, presses, drags, sliders, keys, tilt)
+// and of the frame loop (30 frames a second of game time).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	public class Runner
+	{
+		public const float FrameTime = 1f / 30f;
+
+		private readonly TextWriter _out;
+
+		public Runner(TextWriter output)
+		{
+			_out = output;
+		}
+
+		public bool Stopped
+		{
+			get { return EngineLoop.QuitRequested; }
+		}
+
+		// Registers the scenes and loads the first one, as the player does at launch.
+		public void Start(string firstScene = "Intro")
+		{
+			Scenes.Register();
+			SceneManager.LoadScene(firstScene);
+			Frame();
+		}
+
+		public void Frame()
+		{
+			EngineLoop.Frame(FrameTime);
+		}
+
+		public void Wait(float seconds)
+		{
+			int frames = Mathf.RoundToInt(seconds / FrameTime);
+			for (int i = 0; i < frames && !Stopped; i++)
+			{
+				Frame();
+			}
+		}
+
+		public void Execute(string line)
+		{
+			string[] p = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (p.Length == 0 || p[0].StartsWith("#"))
+			{
+				return;
+			}
+			try
+			{
+				Run(p);
+			}
+			catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+			{
+				_out.WriteLine("? " + line + " (" + e.Message + ")");
+			}
+		}
+
+		private void Run(string[] p)
+		{
+			switch (p[0].ToLowerInvariant())
+			{
+				case "wait":
+					Wait(Number(p[1]));
+					break;
+				case "tap":
+					Send(p[1], "OnClick", null);
+					break;
+				case "press":
+					Send(p[1], "OnPress", p.Length < 3 || p[2] != "off");
+					break;
+				case "drag":
+					Send(p[1], "OnDrag", new Vector2(Number(p[2]), Number(p[3])));
+					break;
+				case "slide":
+					Slide(p[1], Number(p[2]));
+					break;
+				case "key":
+					Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true));
+					Frame();
+					break;
+				case "tilt":
+					Input.SetAcceleration(new Vector3(Number(p[1]), Number(p[2]), Number(p[3])));
+					Frame();
+					break;
+				case "goto":
+					Goto(p[1]);
+					break;
+				case "show":
+					_out.Write(Screen());
+					break;
+				case "quit":
+					EngineLoop.QuitRequested = true;
+					break;
+				default:
+					_out.WriteLine("? unknown command: " + p[0]);
+					break;
+			}
+		}
+
+		private static float Number(string s)
+		{
+			return float.Parse(s, CultureInfo.InvariantCulture);
+		}
+
+		// The active object of that name (or ending with that path); the last one made wins, as it sits on top.
+		public static GameObject Find(string name)
+		{
+			GameObject found = null;
+			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			{
+				if (t.name == name || Path(t).EndsWith("/" + name))
+				{
+					found = t.gameObject;
+				}
+			}
+			return found;
+		}
+
+		private void Send(string name, string message, object arg)
+		{
+			GameObject go = Find(name);
+			if (go == null)
+			{
+				_out.WriteLine("? no active object named " + name);
+				return;
+			}
+			if (arg == null)
+			{
+				go.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+			}
+			else
+			{
+				go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			}
+			Frame();
+		}
+
+		private void Slide(string name, float value)
+		{
+			GameObject go = Find(name);
+			UISlider slider = go != null ? go.GetComponent<UISlider>() : null;
+			if (slider == null)
+			{
+				_out.WriteLine("? no active slider named " + name);
+				return;
+			}
+			slider.value = value;
+			Frame();
+		}
+
+		// Moves the player's vehicle onto the named object: a shortcut for trying the world's places.
+		private void Goto(string name)
+		{
+			GameObject go = Find(name);
+			if (go == null || IWPlayer.Instance == null)
+			{
+				_out.WriteLine("? no vehicle or no active object named " + name);
+				return;
+			}
+			Transform vehicle = IWPlayer.Instance.Transf;
+			vehicle.position = go.transform.position + Vector3.up * 0.5f;
+			Rigidbody body = vehicle.GetComponent<Rigidbody>();
+			if (body != null)
+			{
+				body.velocity = Vector3.zero;
+				body.position = vehicle.position;
+			}
+			Frame();
+		}
+
+		public static string Path(Transform t)
+		{
+			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+		}
+
+		// The text screen: every active label's text with its object path.
+		public static string Screen()
+		{
+			var lines = new List<string>();
+			foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			{
+				if (l.enabled && !string.IsNullOrEmpty(l.text))
+				{
+					lines.Add(Path(l.transform) + ": " + l.text.Replace("\n", " | "));
+				}
+			}
+			foreach (TMPro.TMP_Text l in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
+			{
+				if (!string.IsNullOrEmpty(l.text))
+				{
+					lines.Add(Path(l.transform) + ": " + l.text);
+				}
+			}
+			return "--- " + SceneManager.GetActiveScene().name + " ---\n" + string.Join("\n", lines) + "\n";
+		}
+	}
+}

@@ -1,0 +1,95 @@
+// The vehicle prefabs: the physics-asset parts (Drivetrain, Axles with wheels, FuelTank), the body renderers
+// that take paint and dirt, the accessory slots, the fitted life-support parts and the driving cameras.
+using UnityEngine;
+
+namespace Host
+{
+	public static class Vehicles
+	{
+		public static GameObject Ambulance()
+		{
+			return Build.Prefab("Ambulance", go =>
+			{
+				AmbulanceVehicle vim = Body<AmbulanceVehicle>(go, 2600f);
+				vim.Patient = Build.Make("Stretcher patient", go, false);
+				vim.Patient.AddComponent<Animator>();
+				Build.Add<SkinnedMeshRenderer>("Body", vim.Patient.transform).sharedMaterials = new Material[2];
+				vim.AccidentCamera = Build.Make("AccidentCamera", go, false);
+				vim.InteriorLight = Build.Make("InteriorLight", go, false);
+				vim.DoorHinges = new[] { Build.Add<HingeJoint>("DoorLeft", go), Build.Add<HingeJoint>("DoorRight", go) };
+				Transform defib = Build.Make("Defibrillator", go, false).transform;
+				Build.Make("Ventilator", defib, false);
+				Accessories(vim, 60);
+			});
+		}
+
+		public static GameObject Van()
+		{
+			return Build.Prefab("Rescue Van", go =>
+			{
+				VehicleInputManager vim = Body<VehicleInputManager>(go, 3000f);
+				Accessories(vim, 70);
+			});
+		}
+
+		private static T Body<T>(GameObject go, float mass) where T : VehicleInputManager
+		{
+			go.AddComponent<Rigidbody>().mass = mass;
+			go.AddComponent<BoxCollider>().size = new Vector3(2f, 2.5f, 5.5f);
+			go.AddComponent<Drivetrain>();
+			go.AddComponent<FuelTank>();
+			Axles axles = go.AddComponent<Axles>();
+			axles.frontAxle.wheels = new[] { Wheel(go, "WheelFL"), Wheel(go, "WheelFR") };
+			axles.rearAxle.wheels = new[] { Wheel(go, "WheelRL"), Wheel(go, "WheelRR") };
+			T vim = go.AddComponent<T>();
+			MeshRenderer body = Build.Add<MeshRenderer>("Body", go);
+			body.sharedMaterials = new[] { Build.Material("Paint"), Build.Material("Glass") };
+			vim.PaintDirtTargets = new Renderer[] { body };
+			vim.PaintTextureTargets = new Material[0];
+			vim.ShadowCasters = new Renderer[0];
+			vim.Headlamps = new[] { Light(go, "HeadlampLow"), Light(go, "HeadlampHigh") };
+			vim.ExteriorObjects = new[] { Build.Make("Exterior", go) };
+			vim.InteriorObjects = new[] { Build.Make("Interior", go) };
+			vim.DrivingCameras = new[] { Build.Make("CameraChase", go).transform, Build.Make("CameraDriver", go).transform };
+			vim.DrivingCameras[1].tag = "FirstPersonCamera";
+			vim.HornAudio = go.AddComponent<AudioSource>();
+			vim.AccessoryRoot = Build.Make("Accessories", go);
+			return vim;
+		}
+
+		private static Wheel Wheel(GameObject vehicle, string name)
+		{
+			Wheel w = Build.Add<Wheel>(name, vehicle);
+			w.model = Build.Make("Model", w);
+			w.model.AddComponent<MeshFilter>();
+			w.model.AddComponent<MeshRenderer>().sharedMaterials = new[] { Build.Material("Tyre") };
+			return w;
+		}
+
+		private static GameObject Light(GameObject vehicle, string name)
+		{
+			GameObject g = Build.Make(name, vehicle, false);
+			g.AddComponent<Light>();
+			return g;
+		}
+
+		// One accessory of each type, IDs from `first`; the beacons carry the AlarmBeacons.
+		private static void Accessories(VehicleInputManager vim, int first)
+		{
+			string[] names = { "Beacons", "Bullbar", "Exhaust", "Antenna", "Sunshade" };
+			for (int i = 0; i < names.Length; i++)
+			{
+				AccessoryProperties a = Build.Add<AccessoryProperties>(names[i], vim.AccessoryRoot.transform, false);
+				a.ID = first + i;
+				a.Type = (AccessoryType)i;
+				a.Name = names[i];
+				a.Price = 1000 * (i + 1);
+			}
+			Transform beacons = vim.AccessoryRoot.transform.GetChild(0);
+			AlarmBeacons b = beacons.gameObject.AddComponent<AlarmBeacons>();
+			b.BlueLight = Build.Add<Light>("Blue", beacons);
+			b.RedLight = Build.Add<Light>("Red", beacons);
+			Build.Add<ParticleSystem>("Smoke", vim.AccessoryRoot.transform.GetChild(2));
+		}
+	}
+}

@@ -1,0 +1,7 @@
+/*
+ * How hard a fire is.
+ */
+public enum FireCategory
+{
+	eNormal
+}

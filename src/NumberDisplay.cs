@@ -1,0 +1,8 @@
+/*
+ * A number display on the depot wall.
+ */
+using UnityEngine;
+
+public class NumberDisplay : MonoBehaviour
+{
+}

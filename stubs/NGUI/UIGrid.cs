@@ -1,0 +1,67 @@
+// Stand-in for NGUI (Tasharen Entertainment): UIGrid (lays out its children in cells), UICenterOnChild
+// (remembers the centred child and reports at once through onFinished), UICenterOnClick (the "OnClick"
+// message of a list item centres it) and SpringPanel's OnFinished delegate type.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIGrid : MonoBehaviour
+{
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+	public int maxPerLine;
+
+	public List<Transform> GetChildList()
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < transform.childCount; i++)
+			list.Add(transform.GetChild(i));
+		return list;
+	}
+
+	public void Reposition()
+	{
+		int x = 0;
+		int y = 0;
+		foreach (Transform t in GetChildList())
+		{
+			if (!t.gameObject.activeSelf)
+				continue;
+			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, t.localPosition.z);
+			if (++x >= maxPerLine && maxPerLine > 0)
+			{
+				x = 0;
+				++y;
+			}
+		}
+	}
+}
+
+public class SpringPanel : MonoBehaviour
+{
+	public delegate void OnFinished();
+}
+
+public class UICenterOnChild : MonoBehaviour
+{
+	public SpringPanel.OnFinished onFinished;
+
+	GameObject _centered;
+
+	public GameObject centeredObject => _centered;
+
+	public void CenterOn(Transform target)
+	{
+		_centered = target != null ? target.gameObject : null;
+		onFinished?.Invoke();
+	}
+}
+
+public class UICenterOnClick : MonoBehaviour
+{
+	void OnClick()
+	{
+		UICenterOnChild center = NGUITools.FindInParents<UICenterOnChild>(gameObject);
+		if (center != null)
+			center.CenterOn(transform);
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for UnityCar's CarDynamics, SoundController and SteeringWheel (vehicle-physics asset): components the
+// game only switches on and off or hands a reference to. SoundController.alarm is the game's AlarmBeacons in the
+// patched asset; this assembly cannot name the game's types, so it holds it as a MonoBehaviour.
+using UnityEngine;
+
+public class CarDynamics : MonoBehaviour
+{
+}
+
+public class SoundController : MonoBehaviour
+{
+	public MonoBehaviour alarm;
+}
+
+public class SteeringWheel : MonoBehaviour
+{
+	public CarController carController;
+}

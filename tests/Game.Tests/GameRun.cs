@@ -1,0 +1,91 @@
+// Runs the game in process as the host does: a fresh engine, a fresh data folder and the game's static state
+// as it was at launch, then typed commands through the host's Runner.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public sealed class GameRun : IDisposable
+	{
+		private static readonly List<KeyValuePair<FieldInfo, object>> _launchState = LaunchState();
+		private readonly StringWriter _out = new StringWriter();
+
+		public readonly Runner Runner;
+		public readonly string DataFolder;
+
+		public GameRun(string dataFolder = null)
+		{
+			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataFolder);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataFolder);
+			Restart();
+			Runner = new Runner(_out);
+		}
+
+		// A restart of the program: the engine and every static field back to their state at launch.
+		public void Restart()
+		{
+			EngineLoop.Reset();
+			foreach (var pair in _launchState)
+			{
+				pair.Key.SetValue(null, pair.Value);
+			}
+		}
+
+		public string Output
+		{
+			get { return _out.ToString(); }
+		}
+
+		public GameRun Do(params string[] commands)
+		{
+			foreach (string c in commands)
+			{
+				Runner.Execute(c);
+			}
+			return this;
+		}
+
+		public string Show()
+		{
+			return Runner.Screen();
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+		}
+
+		private static List<KeyValuePair<FieldInfo, object>> LaunchState()
+		{
+			var state = new List<KeyValuePair<FieldInfo, object>>();
+			foreach (Assembly a in new[] { typeof(LocalPlayer).Assembly, typeof(GameObject).Assembly, typeof(Runner).Assembly })
+			{
+				foreach (Type t in a.GetTypes())
+				{
+					if (t.IsGenericTypeDefinition)
+					{
+						continue;
+					}
+					RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (!f.IsLiteral && !f.IsInitOnly)
+						{
+							state.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+						}
+					}
+				}
+			}
+			return state;
+		}
+	}
+}
