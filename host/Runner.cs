@@ -73,13 +73,13 @@ namespace Host
 					Wait(Number(p[1]));
 					break;
 				case "tap":
-					Send(p[1], "OnClick", null);
+					Touch(p[1], go => UICamera.Tap(go));
 					break;
 				case "press":
-					Send(p[1], "OnPress", p.Length < 3 || p[2] != "off");
+					Touch(p[1], go => UICamera.Press(go, p.Length < 3 || p[2] != "off"));
 					break;
 				case "drag":
-					Send(p[1], "OnDrag", new Vector2(Number(p[2]), Number(p[3])));
+					Touch(p[1], go => UICamera.Drag(go, new Vector2(Number(p[2]), Number(p[3]))));
 					break;
 				case "slide":
 					Slide(p[1], Number(p[2]));
@@ -126,7 +126,8 @@ namespace Host
 			return found;
 		}
 
-		private void Send(string name, string message, object arg)
+		// An NGUI touch on the active object of that name, then a frame.
+		private void Touch(string name, Action<GameObject> touch)
 		{
 			GameObject go = Find(name);
 			if (go == null)
@@ -134,14 +135,7 @@ namespace Host
 				_out.WriteLine("? no active object named " + name);
 				return;
 			}
-			if (arg == null)
-			{
-				go.SendMessage(message, SendMessageOptions.DontRequireReceiver);
-			}
-			else
-			{
-				go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-			}
+			touch(go);
 			Frame();
 		}
 

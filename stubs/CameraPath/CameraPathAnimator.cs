@@ -1,4 +1,4 @@
-// Stand-in for Camera Path Animator (Camera Path 3, Jasper Stocker): plays over animationDuration seconds,
+// Stand-in for Camera Path Animator: plays over animationDuration seconds,
 // forward from the start or in reverse from the end, moving animationObject (else the object it sits on)
 // along the points, if any, position and rotation interpolated between neighbours.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): BetterList<T>, a list with both `size` (NGUI) and `Count`.
+// Stand-in for NGUI: BetterList<T>, a list with both `size` (NGUI) and `Count`.
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): EventDelegate, a callback or a target + method name
+// Stand-in for NGUI: EventDelegate, a callback or a target + method name
 // (as the editor wires buttons, toggles, sliders and tweens) resolved by reflection.
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Stand-in for HUD Text (NGUI add-on, Tasharen Entertainment): HUDText keeps the texts added to it until
+// Stand-in for HUD Text (NGUI add-on): HUDText keeps the texts added to it until
 // they have stayed their time; UIFollowTarget keeps the transform its label follows.
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): NGUITools (sound, children, parent lookup) and NGUIText
+// Stand-in for NGUI: NGUITools (sound, children, parent lookup) and NGUIText
 // (colours as hex: "RRGGBB", "RRGGBBAA").
 using System.Globalization;
 using UnityEngine;

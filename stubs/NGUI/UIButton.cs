@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UIButton. The "OnClick" message runs `onClick` with
+// Stand-in for NGUI: UIButton. The "OnClick" message runs `onClick` with
 // `UIButton.current` set, when the button is enabled; colours and sprite go to its widget.
 using System.Collections.Generic;
 using UnityEngine;

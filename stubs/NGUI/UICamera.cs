@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UICamera, with this game's patch (`helperLastHit`, the world
+// Stand-in for NGUI: UICamera, with this game's patch (`helperLastHit`, the world
 // point of the touch, read by the steering wheel). Touches come from the host: Tap, Press and Drag set up
 // the touch and send NGUI's messages to the object.
 using UnityEngine;

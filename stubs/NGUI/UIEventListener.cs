@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UIEventListener, which hands the "OnClick", "OnPress"(bool),
+// Stand-in for NGUI: UIEventListener, which hands the "OnClick", "OnPress"(bool),
 // "OnDragStart", "OnDrag"(Vector2) and "OnDragEnd" messages of its object to delegates.
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UIGrid (lays out its children in cells), UICenterOnChild
+// Stand-in for NGUI: UIGrid (lays out its children in cells), UICenterOnChild
 // (remembers the centred child and reports at once through onFinished), UICenterOnClick (the "OnClick"
 // message of a list item centres it) and SpringPanel's OnFinished delegate type.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UIProgressBar and UISlider. `value` is kept in 0..1; a
+// Stand-in for NGUI: UIProgressBar and UISlider. `value` is kept in 0..1; a
 // change runs `onChange` with `UIProgressBar.current` set (also when set from inside a handler).
 using System.Collections.Generic;
 using UnityEngine;

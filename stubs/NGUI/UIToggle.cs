@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UIToggle. A change of `value` runs `onChange` with
+// Stand-in for NGUI: UIToggle. A change of `value` runs `onChange` with
 // `UIToggle.current` set; turning on a toggle of a group (group != 0) first turns off the other enabled
 // toggles of that group (each runs its own onChange). The "OnClick" message toggles (a group member: on).
 using System.Collections.Generic;

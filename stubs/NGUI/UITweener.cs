@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UITweener and the tweens the game uses (TweenAlpha,
+// Stand-in for NGUI: UITweener and the tweens the game uses (TweenAlpha,
 // TweenColor, TweenPosition, TweenRotation, TweenScale, TweenVolume). An enabled tween moves its factor
 // by deltaTime / duration each frame (unscaled time when ignoreTimeScale, the default), after `delay`,
 // applies the value to its target, and at the end of a Once run turns itself off and runs onFinished.

@@ -1,4 +1,4 @@
-// Stand-in for NGUI (Tasharen Entertainment): UIRect, UIWidget, UILabel, UISprite and UIPanel with plain
+// Stand-in for NGUI: UIRect, UIWidget, UILabel, UISprite and UIPanel with plain
 // state (text, colour, alpha, sprite name, size); nothing is drawn.
 using UnityEngine;
 

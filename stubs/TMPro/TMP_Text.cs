@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro (Unity Technologies): TMP_Text keeps its text; TextMeshPro is the component
+// Stand-in for TextMeshPro: TMP_Text keeps its text; TextMeshPro is the component
 // a scene holds.
 using UnityEngine;
 

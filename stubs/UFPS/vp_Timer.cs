@@ -1,4 +1,4 @@
-// Stand-in for UFPS vp_Timer (Opsive), in the form this game calls it: In(delay, callback[, iterations
+// Stand-in for UFPS vp_Timer, in the form this game calls it: In(delay, callback[, iterations
 // [, interval]]) returns the timer. Timers fire from the frame loop in game (scaled) time, through a hidden
 // DontDestroyOnLoad object that is made again once destroyed (timers of the old one are dropped).
 // A timer that has fired its last time or was cancelled tests false and equals null.

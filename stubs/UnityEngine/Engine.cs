@@ -78,7 +78,7 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Collider> Colliders = new List<Collider>();
 		internal static readonly List<Rigidbody> Bodies = new List<Rigidbody>();
-		internal static readonly List<(Object obj, float time)> DestroyQueue = new List<(Object, float)>();
+		internal static readonly List<Object> DestroyQueue = new List<Object>();
 		internal static int Hold;
 
 		internal static IEnumerable<GameObject> LiveObjects() => Objects.Where(go => !go._destroyed).ToList();
@@ -135,7 +135,7 @@ namespace UnityEngine
 			}
 		}
 
-		// After SetActive or a change of parent: messages, and the end of coroutines and trigger contacts of what went inactive
+		// After SetActive or a change of parent: messages, and the end of the coroutines of what went inactive
 		internal static void HierarchyChanged(GameObject go, bool wasActive)
 		{
 			if (wasActive == go.activeInHierarchy)
@@ -189,20 +189,21 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void QueueDestroy(Object obj, float t)
+		internal static void QueueDestroy(Object obj)
 		{
 			if (Object.Alive(obj))
 			{
-				DestroyQueue.Add((obj, Time.time + t));
+				DestroyQueue.Add(obj);
 			}
 		}
 
+		// At the end of the frame, as Unity destroys
 		internal static void ProcessDestroyQueue()
 		{
-			var due = DestroyQueue.Where(e => e.time <= Time.time).ToList();
-			DestroyQueue.RemoveAll(e => e.time <= Time.time);
-			foreach ((Object obj, float _) in due)
+			while (DestroyQueue.Count > 0)
 			{
+				Object obj = DestroyQueue[0];
+				DestroyQueue.RemoveAt(0);
 				DestroyNow(obj, true);
 			}
 		}

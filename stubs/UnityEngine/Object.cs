@@ -11,13 +11,6 @@ namespace UnityEngine
 	public enum HideFlags
 	{
 		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
 		HideAndDontSave = 61
 	}
 
@@ -44,10 +37,9 @@ namespace UnityEngine
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
 		public override int GetHashCode() => _id;
 
-		public static void Destroy(Object obj) => Destroy(obj, 0f);
-		public static void Destroy(Object obj, float t) => Engine.QueueDestroy(obj, t);
+		public static void Destroy(Object obj) => Engine.QueueDestroy(obj);
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj, true);
-		public static void DestroyObject(Object obj) => Destroy(obj, 0f);
+		public static void DestroyObject(Object obj) => Destroy(obj);
 
 		public static void DontDestroyOnLoad(Object target)
 		{

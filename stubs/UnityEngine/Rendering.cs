@@ -8,9 +8,7 @@ namespace UnityEngine.Rendering
 	public enum ShadowCastingMode
 	{
 		Off,
-		On,
-		TwoSided,
-		ShadowsOnly
+		On
 	}
 }
 
@@ -47,10 +45,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Dictionary<int, object> _values = new Dictionary<int, object>();
-
-		Material()
-		{
-		}
 
 		public Material(Shader shader)
 		{
@@ -106,24 +100,25 @@ namespace UnityEngine
 		[System.NonSerialized] bool _instanced;
 
 		public Material[] sharedMaterials { get => (Material[])_materials.Clone(); set => _materials = (Material[])(value ?? new Material[0]).Clone(); }
-		public Material sharedMaterial { get => _materials.FirstOrDefault(); set => _materials = new[] { value }; }
 
-		// As in Unity: reading material(s) gives this renderer its own copies
-		public Material[] materials
+		// As in Unity: reading material gives this renderer its own copy
+		public Material material
 		{
 			get
 			{
-				if (!_instanced)
+				if (!_instanced && _materials.Length > 0 && _materials[0] != null)
 				{
-					_instanced = true;
-					_materials = _materials.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
+					_materials[0] = new Material(_materials[0]) { name = _materials[0].name + " (Instance)" };
 				}
-				return (Material[])_materials.Clone();
+				_instanced = true;
+				return _materials.FirstOrDefault();
 			}
-			set => sharedMaterials = value;
+			set
+			{
+				_materials = new[] { value };
+				_instanced = true;
+			}
 		}
-
-		public Material material { get => materials.FirstOrDefault(); set => sharedMaterial = value; }
 	}
 
 	public class MeshRenderer : Renderer

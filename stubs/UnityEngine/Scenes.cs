@@ -91,7 +91,8 @@ namespace UnityEngine.SceneManagement
 
 		static void Load(string sceneName)
 		{
-			foreach (GameObject go in Engine.LiveObjects().Where(go => go.transform.parent == null && !go._dontDestroy))
+			// Kept: DontDestroyOnLoad objects, and those marked HideAndDontSave, which are no part of a scene
+			foreach (GameObject go in Engine.LiveObjects().Where(go => go.transform.parent == null && !go._dontDestroy && go.hideFlags != HideFlags.HideAndDontSave))
 			{
 				Engine.DestroyNow(go, true);
 			}

@@ -59,6 +59,24 @@ namespace Game.Tests
 			return Runner.Screen();
 		}
 
+		// A request to the game's server, answered by its local API, with the player's profile id and the
+		// given key/value pairs; runs frames until the answer comes.
+		public APIResponse Api(string url, params object[] pairs)
+		{
+			var request = new Dictionary<string, object> { { "id", LocalPlayer.Instance().ActiveProfile.ID } };
+			for (int i = 0; i < pairs.Length; i += 2)
+			{
+				request[(string)pairs[i]] = pairs[i + 1];
+			}
+			APIResponse answer = null;
+			APIManager.Instance.SendRequest(url, request, r => answer = r);
+			for (int i = 0; i < 10 && answer == null; i++)
+			{
+				Runner.Frame();
+			}
+			return answer;
+		}
+
 		public void Dispose()
 		{
 			EngineLoop.Reset();
