@@ -1,6 +1,7 @@
 // The `_GameData_` prefab: the game's catalogue (GameDataProperties and APIManager on one object), one
 // VehicleProperties per vehicle with its paints, wheels, upgrades and life-support parts beneath it, and the
-// depot upgrades. Item IDs are unique across all of them; ID 0 parts are free.
+// depot upgrades. Item IDs are unique across all of them; ID 0 parts are free. A new player ($500) can buy some
+// parts at once; the rest needs funds earned with ads and patients.
 using UnityEngine;
 
 namespace Host
@@ -17,27 +18,36 @@ namespace Host
 				VehicleProperties amb = Vehicle(go, 0, "Ambulance", 0, null, Vehicles.Ambulance(), 60f, 10f, Torque(1000, 220, 2500, 330, 4000, 360, 5500, 300), Gears(-3.6f, 3.9f, 2.3f, 1.5f, 1.1f, 0.85f));
 				Paint(amb, 0, "White", 0, false);
 				Paint(amb, 10, "Red", 2000, false);
-				Paint(amb, 11, "Custom", 5000, true);
+				Paint(amb, 11, "Custom", 200, true);
 				Wheel(amb, 0, "Steel", 0);
-				Wheel(amb, 20, "Alloy", 3000);
-				UpgradeProperties turbo = Upgrade(amb, 30, "Turbo", 4000, "Upgrade_Turbo");
-				turbo.Engine = Engine("Turbo", 1f, Torque(1000, 40, 2500, 60, 4000, 70, 5500, 60));
-				UpgradeProperties sport = Upgrade(amb, 31, "Sport gearbox", 6000, "Upgrade_Gearbox");
-				sport.DependsOn = turbo;
-				sport.Gearbox = Gears(-3.6f, 4.1f, 2.6f, 1.8f, 1.4f, 1.1f, 0.9f);
-				UpgradeProperties tank = Upgrade(amb, 32, "Long range tank", 0, "Upgrade_Tank");
-				tank.IAPId = "com.jallerel.eas.b7";
-				tank.FuelTank = 40f;
-				LifeSupportProperties defib = LifeSupport(amb, 40, "Defibrillator", 2500, 15f, "LS_Defibrillator");
-				LifeSupport(amb, 41, "Ventilator", 5000, 25f, "LS_Ventilator").DependsOn = defib;
+				Wheel(amb, 20, "Alloy", 400);
+				Parts(amb, 30, 40);
 
 				VehicleProperties van = Vehicle(go, 1, "Rescue Van", 25000, "com.jallerel.eas.b30", Vehicles.Van(), 80f, 5f, Torque(1000, 260, 2500, 380, 4000, 400, 5000, 340), Gears(-3.4f, 3.6f, 2.1f, 1.4f, 1f, 0.8f));
 				Paint(van, 0, "White", 0, false);
+				Paint(van, 12, "Orange", 300, false);
 				Wheel(van, 0, "Steel", 0);
+				Parts(van, 33, 42);
 
-				Depot(go, 50, "Coffee machine", 1500, "Coffee", "Depot_Coffee");
-				Depot(go, 51, "Workshop", 8000, "Workshop", "Depot_Workshop").DependsOn = go.GetComponentInChildren<DepotProperties>(true);
+				DepotProperties coffee = Depot(go, 50, "Coffee machine", 150, "Coffee", "Depot_Coffee");
+				Depot(go, 51, "Workshop", 8000, "Workshop", "Depot_Workshop").DependsOn = coffee;
 			});
+		}
+
+		// The upgrades (the gearbox needs the turbo; the long range tank only comes with a store product) and the
+		// life-support parts (the ventilator needs the defibrillator) that every vehicle has, IDs from the given ones.
+		private static void Parts(VehicleProperties vp, int upgrades, int lifeSupport)
+		{
+			UpgradeProperties turbo = Upgrade(vp, upgrades, "Turbo", 200, "Upgrade_Turbo");
+			turbo.Engine = Engine("Turbo", 1f, Torque(1000, 40, 2500, 60, 4000, 70, 5500, 60));
+			UpgradeProperties sport = Upgrade(vp, upgrades + 1, "Sport gearbox", 250, "Upgrade_Gearbox");
+			sport.DependsOn = turbo;
+			sport.Gearbox = Gears(-3.6f, 4.1f, 2.6f, 1.8f, 1.4f, 1.1f, 0.9f);
+			UpgradeProperties tank = Upgrade(vp, upgrades + 2, "Long range tank", -1, "Upgrade_Tank");
+			tank.IAPId = "com.jallerel.eas.b7";
+			tank.FuelTank = 40f;
+			LifeSupportProperties defib = LifeSupport(vp, lifeSupport, "Defibrillator", 200, 15f, "LS_Defibrillator");
+			LifeSupport(vp, lifeSupport + 1, "Ventilator", 300, 25f, "LS_Ventilator").DependsOn = defib;
 		}
 
 		private static VehicleProperties Vehicle(GameObject data, int id, string name, int price, string iap, GameObject prefab, float tank, float lifeSupport, TorqueCurveData[] torque, GearboxData gearbox)

@@ -1,5 +1,6 @@
 // The garage menu: the game manager, the sheet manager with its overlays and notification, the sheets under
-// `Sheets`, the dialogs they open, the garage with its vehicle spawn point and the depot.
+// `Sheets`, the dialogs they open, the garage with its vehicle spawn point and the depot, whose parts carry a
+// sign with their name.
 using UnityEngine;
 
 namespace Host
@@ -32,12 +33,13 @@ namespace Host
 
 			DepotConfigurator depot = Build.Add<DepotConfigurator>("Depot", (Transform)null);
 			depot.DepotAudios = new[] { depot.gameObject.AddComponent<AudioSource>() };
-			foreach (string part in new[] { "Coffee", "Workshop" })
+			foreach (DepotProperties part in gm.GameDataPrefab.GetComponentsInChildren<DepotProperties>(true))
 			{
-				Build.Make(part, depot, false);
+				GameObject o = Build.Make(part.ObjectName[0], depot, false);
+				Build.Add<TMPro.TextMeshPro>("Sign", o).text = part.Name;
 			}
 
-			var menu = new MenuBuilder(gm, sm, depot);
+			var menu = new MenuBuilder(gm, sm, depot, cam);
 			menu.Sheets();
 			Build.Finish();
 		}

@@ -155,7 +155,7 @@ namespace Host
 		// Moves the player's vehicle onto the named object: a shortcut for trying the world's places.
 		private void Goto(string name)
 		{
-			GameObject go = Find(name);
+			GameObject go = Find(name) ?? WorldPlace(name);
 			if (go == null || IWPlayer.Instance == null)
 			{
 				_out.WriteLine("? no vehicle or no active object named " + name);
@@ -170,6 +170,23 @@ namespace Host
 				body.position = vehicle.position;
 			}
 			Frame();
+		}
+
+		// A place in a world cell that is not built yet (the cells wait inactive under IWManager, named "X_Y").
+		private static GameObject WorldPlace(string name)
+		{
+			if (IWManager.Instance == null)
+			{
+				return null;
+			}
+			foreach (Transform t in IWManager.Instance.GetComponentsInChildren<Transform>(true))
+			{
+				if (t.name == name || Path(t).EndsWith("/" + name))
+				{
+					return t.gameObject;
+				}
+			}
+			return null;
 		}
 
 		public static string Path(Transform t)

@@ -4,21 +4,14 @@ using UnityEngine;
 
 namespace Host
 {
-	public static class Vehicles
+	public static partial class Vehicles
 	{
 		public static GameObject Ambulance()
 		{
 			return Build.Prefab("Ambulance", go =>
 			{
 				AmbulanceVehicle vim = Body<AmbulanceVehicle>(go, 2600f);
-				vim.Patient = Build.Make("Stretcher patient", go, false);
-				vim.Patient.AddComponent<Animator>();
-				Build.Add<SkinnedMeshRenderer>("Body", vim.Patient.transform).sharedMaterials = new Material[2];
-				vim.AccidentCamera = Build.Make("AccidentCamera", go, false);
-				vim.InteriorLight = Build.Make("InteriorLight", go, false);
-				vim.DoorHinges = new[] { Build.Add<HingeJoint>("DoorLeft", go), Build.Add<HingeJoint>("DoorRight", go) };
-				Transform defib = Build.Make("Defibrillator", go, false).transform;
-				Build.Make("Ventilator", defib, false);
+				PatientCompartment(vim);
 				Accessories(vim, 60);
 			});
 		}
@@ -27,9 +20,25 @@ namespace Host
 		{
 			return Build.Prefab("Rescue Van", go =>
 			{
-				VehicleInputManager vim = Body<VehicleInputManager>(go, 3000f);
+				AmbulanceVehicle vim = Body<AmbulanceVehicle>(go, 3000f);
+				PatientCompartment(vim);
 				Accessories(vim, 70);
 			});
+		}
+
+		// Every vehicle of the game carries patients: stretcher, accident camera, interior light, rear doors and the
+		// life-support slots (each part inside the one before, as VehicleInputManager.SetLifeSupport looks them up).
+		private static void PatientCompartment(AmbulanceVehicle vim)
+		{
+			GameObject go = vim.gameObject;
+			vim.Patient = Build.Make("Stretcher patient", go, false);
+			vim.Patient.AddComponent<Animator>();
+			Build.Add<SkinnedMeshRenderer>("Body", vim.Patient.transform).sharedMaterials = new Material[2];
+			vim.AccidentCamera = Build.Make("AccidentCamera", go, false);
+			vim.InteriorLight = Build.Make("InteriorLight", go, false);
+			vim.DoorHinges = new[] { Build.Add<HingeJoint>("DoorLeft", go), Build.Add<HingeJoint>("DoorRight", go) };
+			Transform defib = Build.Make("Defibrillator", go, false).transform;
+			Build.Make("Ventilator", defib, false);
 		}
 
 		private static T Body<T>(GameObject go, float mass) where T : VehicleInputManager
@@ -50,8 +59,7 @@ namespace Host
 			vim.Headlamps = new[] { Light(go, "HeadlampLow"), Light(go, "HeadlampHigh") };
 			vim.ExteriorObjects = new[] { Build.Make("Exterior", go) };
 			vim.InteriorObjects = new[] { Build.Make("Interior", go) };
-			vim.DrivingCameras = new[] { Build.Make("CameraChase", go).transform, Build.Make("CameraDriver", go).transform };
-			vim.DrivingCameras[1].tag = "FirstPersonCamera";
+			DrivingParts(go, vim);
 			vim.HornAudio = go.AddComponent<AudioSource>();
 			vim.AccessoryRoot = Build.Make("Accessories", go);
 			return vim;
@@ -83,7 +91,7 @@ namespace Host
 				a.ID = first + i;
 				a.Type = (AccessoryType)i;
 				a.Name = names[i];
-				a.Price = 1000 * (i + 1);
+				a.Price = 250 * (i + 1);
 			}
 			Transform beacons = vim.AccessoryRoot.transform.GetChild(0);
 			AlarmBeacons b = beacons.gameObject.AddComponent<AlarmBeacons>();

@@ -1,16 +1,19 @@
 /*
- * The world: a grid of cells (IWCell at grid position X, Y, CellSize apart). LoadWorld takes the
- * map's cells and prepares one a frame (Progress, IsReady). The cells within one step of the
- * player are built (activated, their assets given their custom data and shown), the others
- * released; a floating origin keeps a chosen cell at the scene origin. Routes run cell by cell
- * over the roads that join neighbours, to a cell or to the nearest destinations of a kind, and
- * are followed as the player drives: OnCellChanged object[] { cell, entry waypoint } on entering
- * a cell, OnPathUpdated (the route) on moving along it, OnTargetReached object[] { destination,
- * route, target index, target count } at its end, OnNextTarget object[] { destination, route }
- * from SetRouteTarget. Leaving the route routes again from there.
- * Until maps are read from files, the map's cells are the cells placed under this object.
+ * The world: a grid of cells (IWCell at grid position X, Y, CellSize apart). LoadWorld reads the
+ * map, a JSON file that ships in Resources/Maps: for each cell key "X_Y" the name of its cell
+ * prefab (one of CellPrefabs) and the custom data of its assets by asset name. The cells are then
+ * made from their prefabs, one a frame (Progress, IsReady), and wait inactive. The cells within one
+ * step of the player are built (activated, their assets given their custom data and shown), the
+ * others released; a floating origin keeps a chosen cell at the scene origin. Routes run cell by
+ * cell over the roads that join neighbours, to a cell or to the nearest destinations of a kind,
+ * and are followed as the player drives: OnCellChanged object[] { cell, entry waypoint } on
+ * entering a cell, OnPathUpdated (the route) on moving along it, OnTargetReached object[] {
+ * destination, route, target index, target count } at its end, OnNextTarget object[] {
+ * destination, route } from SetRouteTarget. Leaving the route routes again from there.
  */
+using System.Collections;
 using System.Collections.Generic;
+using MiniJSONSS;
 using UnityEngine;
 
 public class IWManager : MonoBehaviour
@@ -46,6 +49,7 @@ public class IWManager : MonoBehaviour
 
 	public string Map = "world";
 	public float CellSize = 100f;
+	public IWCell[] CellPrefabs = new IWCell[0];
 
 	public SSTools.CallbackArg OnPathUpdated;
 	public SSTools.CallbackArg OnTargetReached;
@@ -60,7 +64,8 @@ public class IWManager : MonoBehaviour
 	private static IWManager _instance;
 
 	private Dictionary<string, IWCellData> _cells = new Dictionary<string, IWCellData>();
-	private List<IWCellData> _preparing = new List<IWCellData>();
+	private IDictionary _map;
+	private List<string> _preparing = new List<string>();
 	private int _prepared;
 	private bool _ready;
 	private string _mapName;
@@ -138,15 +143,13 @@ public class IWManager : MonoBehaviour
 		_mapName = path.Substring(path.LastIndexOf('/') + 1);
 		_ready = false;
 		_cells.Clear();
-		foreach (IWCell c in GetComponentsInChildren<IWCell>(true))
+		TextAsset map = Resources.Load<TextAsset>("Maps/" + _mapName);
+		_map = Json.Deserialize(map.text) as IDictionary;
+		_preparing = new List<string>();
+		foreach (string key in _map.Keys)
 		{
-			IWCellData cd = new IWCellData();
-			cd.cell = c;
-			_cells[c.GetKey()] = cd;
-			c.gameObject.SetActive(false);
-			Place(c);
+			_preparing.Add(key);
 		}
-		_preparing = new List<IWCellData>(_cells.Values);
 		_prepared = 0;
 	}
 
@@ -165,7 +168,11 @@ public class IWManager : MonoBehaviour
 				{
 					PrepareCell(_preparing[_prepared++]);
 				}
-				_ready = _prepared == _preparing.Count;
+				if (_prepared == _preparing.Count)
+				{
+					LinkCells();
+					_ready = true;
+				}
 			}
 			return;
 		}
@@ -189,19 +196,42 @@ public class IWManager : MonoBehaviour
 		}
 	}
 
-	void PrepareCell(IWCellData cd)
+	// Makes the cell from its prefab; it waits inactive, named by its key, until it is built.
+	void PrepareCell(string key)
 	{
-		IWCell c = cd.cell;
-		c.North = CellAt(c.X, c.Y + 1);
-		c.South = CellAt(c.X, c.Y - 1);
-		c.West = CellAt(c.X - 1, c.Y);
-		c.East = CellAt(c.X + 1, c.Y);
+		IDictionary data = _map[key] as IDictionary;
+		IWCell prefab = System.Array.Find(CellPrefabs, p => p.name == (string)data["cell"]);
+		IWCell c = Instantiate(prefab);
+		c.gameObject.SetActive(false);
+		c.name = key;
+		c.transform.parent = transform;
+		int i = key.IndexOf('_');
+		c.X = int.Parse(key.Substring(0, i));
+		c.Y = int.Parse(key.Substring(i + 1));
+		Place(c);
+
+		IWCellData cd = new IWCellData();
+		cd.cell = c;
+		IDictionary custom = data.Contains("assets") ? data["assets"] as IDictionary : null;
 		foreach (IWAsset a in c.Assets)
 		{
 			IWAssetData ad = new IWAssetData();
 			ad.asset = a;
-			ad.custom = a.SerializeCustom();
+			ad.custom = (custom != null && custom.Contains(a.name)) ? custom[a.name] : null;
 			cd.assets.Add(ad);
+		}
+		_cells[key] = cd;
+	}
+
+	void LinkCells()
+	{
+		foreach (IWCellData cd in _cells.Values)
+		{
+			IWCell c = cd.cell;
+			c.North = CellAt(c.X, c.Y + 1);
+			c.South = CellAt(c.X, c.Y - 1);
+			c.West = CellAt(c.X - 1, c.Y);
+			c.East = CellAt(c.X + 1, c.Y);
 		}
 	}
 
@@ -345,10 +375,8 @@ public class IWManager : MonoBehaviour
 		_playerEntry = (prev != null) ? SideFacing(c, prev) : _spawnEntry;
 		TrafficWaypoint wp = EntryWaypoint(c, _playerEntry);
 		_player.Cell = c;
-		if (wp != null)
-		{
-			_player.Waypoint = wp;
-		}
+		// Without a road on that side, routes start from the cell itself.
+		_player.Waypoint = wp;
 		if (_route != null)
 		{
 			FollowRoute(c);

@@ -10,7 +10,7 @@ public class UIButton : MonoBehaviour
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	public Color disabledColor = Color.grey;
 
-	bool _isEnabled = true;
+	[SerializeField] bool _isEnabled = true;
 	bool _init;
 	Color _defaultColor = Color.white;
 	string _normalSprite;

@@ -1,6 +1,6 @@
-// Stand-in for NGUI: UIGrid (lays out its children in cells), UICenterOnChild
-// (remembers the centred child and reports at once through onFinished), UICenterOnClick (the "OnClick"
-// message of a list item centres it) and SpringPanel's OnFinished delegate type.
+// Stand-in for NGUI: UIGrid (lays out its children in cells), UICenterOnChild (remembers the centred child,
+// the nearest one, the first, when asked for none, and reports at once through onFinished), UICenterOnClick
+// (the "OnClick" message of a list item centres it) and SpringPanel's OnFinished delegate type.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -51,6 +51,8 @@ public class UICenterOnChild : MonoBehaviour
 
 	public void CenterOn(Transform target)
 	{
+		if (target == null && transform.childCount > 0)
+			target = transform.GetChild(0);
 		_centered = target != null ? target.gameObject : null;
 		onFinished?.Invoke();
 	}

@@ -9,7 +9,7 @@ public class UIProgressBar : MonoBehaviour
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	float _value = 1f;
+	[SerializeField] float _value = 1f;
 
 	public float value
 	{

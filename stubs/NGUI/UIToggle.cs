@@ -13,7 +13,7 @@ public class UIToggle : MonoBehaviour
 	public int group;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	bool _value;
+	[SerializeField] bool _value;
 
 	public bool value
 	{

@@ -18,7 +18,7 @@ public class UIWidget : UIRect
 	public int width = 100;
 	public int height = 100;
 
-	Color _color = Color.white;
+	[SerializeField] Color _color = Color.white;
 
 	public Color color
 	{
@@ -40,7 +40,7 @@ public class UIWidget : UIRect
 
 public class UILabel : UIWidget
 {
-	string _text = string.Empty;
+	[SerializeField] string _text = string.Empty;
 
 	// NGUI markup such as "[ff0000]...[-]" is kept as written.
 	public string text
@@ -54,7 +54,7 @@ public class UISprite : UIWidget
 {
 	public string spriteName;
 
-	float _fillAmount = 1f;
+	[SerializeField] float _fillAmount = 1f;
 
 	public float fillAmount
 	{
@@ -65,7 +65,7 @@ public class UISprite : UIWidget
 
 public class UIPanel : UIRect
 {
-	float _alpha = 1f;
+	[SerializeField] float _alpha = 1f;
 
 	public override float alpha
 	{

@@ -185,6 +185,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => _gameObject.GetComponent<T>();
 		public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
+		public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 		public Component[] GetComponentsInChildren(Type type) => _gameObject.GetComponentsInChildren(type);

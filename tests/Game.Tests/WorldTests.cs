@@ -1,0 +1,183 @@
+// Jobs 26 (enter the world), 29 (GPS), 36 (depot), 37 (leave and pause, with job 23's stats on the way back) and
+// 39 (day, night and weather) through the host's scenes, from Start driving in the menu; and the rules they rest
+// on: routes over the cell grid and their length in km, the first-run emergency, the saved cell read back.
+using System.Text.RegularExpressions;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class WorldTests
+	{
+		// Start driving from the menu of a new game (or of the save in `folder`), until the vehicle is in its cell;
+		// `beforeStart` runs in the menu.
+		private static GameRun World(string folder = null, System.Action beforeStart = null)
+		{
+			var game = new GameRun(folder);
+			game.Runner.Start();
+			game.Do("wait 14", "tap MessageBox/OkBtn");
+			if (beforeStart != null)
+			{
+				beforeStart();
+			}
+			game.Do("tap StartBtn", "wait 2", "tap PlayBtn");
+			for (int i = 0; i < 900 && (IWPlayer.Instance == null || IWPlayer.Instance.Cell == null); i++)
+			{
+				game.Runner.Frame();
+			}
+			game.Do("wait 1.5");
+			return game;
+		}
+
+		private static string Cell
+		{
+			get { return IWPlayer.Instance.Cell.GetKey(); }
+		}
+
+		private static bool Active(string path)
+		{
+			GameObject go = Runner.Find(path);
+			return go != null && go.activeInHierarchy;
+		}
+
+		private static int Km(IWManager.IWRouteData route)
+		{
+			return route.path == null ? -1 : route.path.Count - 1;
+		}
+
+		[Fact]
+		public void Job26StartDrivingParksTheVehicleInTheDepotAndRoutesPatient146()
+		{
+			var game = new GameRun();
+			using (game)
+			{
+				game.Runner.Start();
+				game.Do("wait 14", "tap MessageBox/OkBtn", "tap StartBtn", "wait 2", "tap PlayBtn");
+				string preparing = null;
+				for (int i = 0; i < 600 && preparing == null; i++)
+				{
+					game.Runner.Frame();
+					preparing = Regex.Match(game.Show(), @"Overlay/Text: Preparing\.\.\.\d+%").Value;
+					preparing = preparing.Length > 0 ? preparing : null;
+				}
+				Assert.NotNull(preparing);
+				game.Do("wait 3");
+				string screen = game.Show();
+				Assert.Equal("0_2", Cell);
+				Assert.Contains("HUD/DepotBtn/Label: Depot", screen);
+				Assert.Contains("HUD/RouteDistance: 1km", screen);
+				Assert.Contains("LifeSupportAmount: 40s", screen);
+				Assert.True(Active("0_2/ExitToSouth"));
+				game.Do("goto 0_1/PatientNorth", "wait 2");
+				Assert.Contains("HUD/PatientBtn/Label: Patient", game.Show());
+				Assert.Equal(146, IWPatient.current.Number);
+			}
+		}
+
+		[Fact]
+		public void RoutesRunThroughTheRoadsOfTheGridOneKilometreACell()
+		{
+			using (World())
+			{
+				IWManager iw = IWManager.Instance;
+				Assert.Equal(2, Km(iw.FindRouteToCell(2, 2, IWDirection.IWWest, null, IWDestinationType.IWDestination1, false)));
+				// Entered from the east, the way goes round by the hospital.
+				Assert.Equal(6, Km(iw.FindRouteToCell(2, 2, IWDirection.IWEast, null, IWDestinationType.IWDestination1, false)));
+				// The field has no road in.
+				Assert.Null(iw.FindRouteToCell(0, 0, IWDirection.IWNorth | IWDirection.IWEast, null, IWDestinationType.IWDestination1, false).path);
+				IWManager.IWRouteData[] fuel = iw.FindDestinationRoute(IWPlayer.Instance.Cell, null, IWDestinationType.IWDestination4, 1, null, null);
+				Assert.Equal(2, Km(fuel[0]));
+				Assert.Equal("FuelStation", fuel[0].destination.Asset.name);
+			}
+		}
+
+		[Fact]
+		public void Job29TheGpsListsEmergenciesAndNavigatesToFuelAndHospital()
+		{
+			using (GameRun game = World())
+			{
+				game.Do("goto 0_1", "wait 2", "tap GPS", "wait 1");
+				Match listed = Regex.Match(game.Show(), @"SimpleGPS/Emergency0/Label: [^,]+, (\d+) km");
+				Assert.True(listed.Success);
+				game.Do("tap Emergency0", "wait 1");
+				Assert.Contains("HUD/RouteDistance: " + listed.Groups[1].Value + "km", game.Show());
+
+				game.Do("tap GPS", "wait 1", "tap NavFuel", "wait 1");
+				Assert.Contains("HUD/RouteDistance: 1km", game.Show());
+				Assert.True(Active("0_1/Arrow"));
+				game.Do("goto FuelStation", "wait 2");
+				Assert.DoesNotContain("RouteDistance", game.Show());
+				Assert.True(Active("1_1/EnterLeftArrow"));
+				Assert.Contains("HUD/FuelBtn/Label: Fuel", game.Show());
+
+				game.Do("goto 2_1", "wait 2", "tap GPS", "wait 1", "tap NavDepot", "wait 1");
+				Assert.Contains("HUD/RouteDistance: 2km", game.Show());
+				Assert.Equal("Hospital", IWManager.Instance.RouteTarget.destination.Asset.name);
+			}
+		}
+
+		[Fact]
+		public void Job36TheDepotShowsItsUpgradesAndItsButtonReturnsToTheMenu()
+		{
+			using (GameRun game = World(null, () => LocalPlayer.Instance().AddItem(50)))
+			{
+				Assert.True(Active("0_2/Depot/Interior/Coffee"));
+				Assert.False(Active("0_2/Depot/Interior/Workshop"));
+				Assert.Equal(0.5f, IWClimate.Instance.TimeOfDay);
+				game.Do("goto 0_1", "wait 2");
+				Assert.False(Active("0_2/Depot/Interior"));
+				Assert.DoesNotContain("DepotBtn", game.Show());
+				game.Do("goto Depot", "wait 2", "tap DepotBtn", "wait 4");
+				Assert.Contains("--- Menu ---", game.Show());
+				Assert.True(GameObject.Find("_GameData_").GetComponent<GameDataProperties>().GetVehicle(0).InDepot);
+			}
+		}
+
+		[Fact]
+		public void Job37LeavingOrPausingSavesTheCellAndTheDriveReachesTheStats()
+		{
+			string folder;
+			using (GameRun game = World())
+			{
+				game.Do("goto 1_2", "wait 1", "press Accel on", "wait 3", "press Accel off", "wait 1");
+				EngineLoop.SendApplicationPause(true);
+				Assert.Contains("HUD/QuitConfirm/Text: Leave the emergency service?", game.Show());
+				Assert.StartsWith("1_2", GameObject.Find("_GameData_").GetComponent<GameDataProperties>().GetVehicle(0).SpawnCell);
+				game.Do("tap QuitYes", "wait 5");
+				Assert.Contains("--- Menu ---", game.Show());
+				LocalVehicle record = (LocalVehicle)APIManager.Instance.Vehicles[0];
+				Assert.True(record._distance > 0 && record._fuel > 0);
+				Assert.Equal(record._distance, LocalPlayer.Instance().TotalMileage);
+				folder = game.DataFolder;
+			}
+			// The next drive starts in the saved cell, with a random emergency routed from there.
+			using (GameRun game = World(folder))
+			{
+				Assert.Equal("1_2", Cell);
+				Assert.Matches(@"HUD/RouteDistance: \d+km", game.Show());
+			}
+		}
+
+		[Fact]
+		public void Job39TheDayTurnsToNightStreetLightsComeOnAndRainBringsTheWipers()
+		{
+			using (GameRun game = World())
+			{
+				game.Do("goto 0_1", "wait 2");
+				IWClimate.Instance.SetTime(0.745f);
+				Assert.False(IWClimate.Instance.Night);
+				game.Do("wait 7");
+				Assert.True(IWClimate.Instance.Night);
+				Assert.False(Runner.Find("0_1/StreetLight1/Lamp").GetComponent<Light>().enabled);
+				game.Do("goto 2_0", "wait 2");
+				Assert.True(Runner.Find("2_0/StreetLight1/Lamp").GetComponent<Light>().enabled);
+
+				IWClimate.Instance.SwitchRain();
+				Assert.True(Active("Rain/OutsideRain"));
+				game.Do("tap Wipers");
+				Assert.Equal(SSTools.darkgreen, Runner.Find("HUD/Wipers").GetComponent<UIButton>().defaultColor);
+			}
+		}
+	}
+}
