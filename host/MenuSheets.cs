@@ -110,7 +110,7 @@ namespace Host
 				s.AddFunds = addFunds;
 				s.Shop = shop;
 			}
-			welcome.BuyFuel = BuyFuel();
+			welcome.BuyFuel = WorldDialogs.BuyFuel(_ui);
 			welcome.Rate = Rate();
 			Offers();
 		}
@@ -507,21 +507,6 @@ namespace Host
 			}
 			Build.Button("CancelBtn", a, a, "OnBuyCancel");
 			return a;
-		}
-
-		private BuyFuelUI BuyFuel()
-		{
-			BuyFuelUI f = Scenes.Dialog<BuyFuelUI>("BuyFuelUI", _ui);
-			f.Liters = Build.Label("Liters", f);
-			f.Price = Build.Label("Price", f);
-			f.Tank = Slider("FuelTank", f.transform, f, "OnFuelAmountChanged");
-			f.Thumb = Build.Add<UISprite>("Thumb", f.Tank);
-			UIButton ad = Build.Button("AdFuelBtn", f, f, "SetAdsValues");
-			f.PayAdsLbl = Build.Label("Label", ad);
-			UIButton pay = Build.Button("PayBtn", f, f, "OnBuyMoney");
-			UIButton cancel = Build.Button("CancelBtn", f, f, "OnBuyCancel");
-			f.StaticUIObjects = new[] { pay.gameObject, ad.gameObject, cancel.gameObject };
-			return f;
 		}
 
 		private RateUI Rate()

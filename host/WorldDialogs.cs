@@ -19,17 +19,17 @@ namespace Host
 		// The slider chooses the fill; the ad button previews the fuel an ad buys, then buys it.
 		public static BuyFuelUI BuyFuel(Transform ui)
 		{
-			BuyFuelUI d = Scenes.Dialog<BuyFuelUI>("BuyFuel", ui);
+			BuyFuelUI d = Scenes.Dialog<BuyFuelUI>("BuyFuelUI", ui);
 			d.Liters = Build.Label("Liters", d);
 			d.Price = Build.Label("Price", d);
-			d.Tank = Build.Add<UISlider>("Tank", d);
+			d.Tank = Build.Add<UISlider>("FuelTank", d);
 			d.Tank.onChange.Add(new EventDelegate(d, "OnFuelAmountChanged"));
 			d.Thumb = Build.Add<UISprite>("Thumb", d.Tank);
-			UIButton buy = Build.Button("BuyBtn", d, d, "OnBuyMoney");
-			UIButton ad = Build.Button("AdBtn", d, d, "SetAdsValues");
+			UIButton ad = Build.Button("AdFuelBtn", d, d, "SetAdsValues");
 			d.PayAdsLbl = Build.Label("Label", ad);
+			UIButton pay = Build.Button("PayBtn", d, d, "OnBuyMoney");
 			UIButton cancel = Build.Button("CancelBtn", d, d, "OnBuyCancel");
-			d.StaticUIObjects = new[] { buy.gameObject, ad.gameObject, cancel.gameObject };
+			d.StaticUIObjects = new[] { pay.gameObject, ad.gameObject, cancel.gameObject };
 			return d;
 		}
 

@@ -8,7 +8,7 @@ namespace Host
 {
 	public static class WorldMap
 	{
-		public const int GroundLayer = 12;
+		private const int GroundLayer = 12;
 
 		private static readonly IWDirection[] _all = { IWDirection.IWNorth, IWDirection.IWSouth, IWDirection.IWWest, IWDirection.IWEast };
 
@@ -242,7 +242,7 @@ namespace Host
 		}
 
 		// A marker over a place: a particle system with its renderer and a mesh.
-		public static GameObject Marker(string name, Transform parent)
+		private static GameObject Marker(string name, Transform parent)
 		{
 			GameObject m = Build.Make(name, parent);
 			m.AddComponent<ParticleSystem>();

@@ -1,15 +1,16 @@
 /*
  * The world: a grid of cells (IWCell at grid position X, Y, CellSize apart). LoadWorld reads the
  * map, a JSON file that ships in Resources/Maps: for each cell key "X_Y" the name of its cell
- * prefab (one of CellPrefabs) and the custom data of its assets by asset name. The cells are then
- * made from their prefabs, one a frame (Progress, IsReady), and wait inactive. The cells within one
- * step of the player are built (activated, their assets given their custom data and shown), the
- * others released; a floating origin keeps a chosen cell at the scene origin. Routes run cell by
- * cell over the roads that join neighbours, to a cell or to the nearest destinations of a kind,
- * and are followed as the player drives: OnCellChanged object[] { cell, entry waypoint } on
- * entering a cell, OnPathUpdated (the route) on moving along it, OnTargetReached object[] {
- * destination, route, target index, target count } at its end, OnNextTarget object[] {
- * destination, route } from SetRouteTarget. Leaving the route routes again from there.
+ * prefab (one of CellPrefabs) and the custom data of its assets by asset name (an asset left out
+ * keeps what its prefab gives). The cells are then made from their prefabs, one a frame
+ * (Progress, IsReady), and wait inactive. The cells within one step of the player are built
+ * (activated, their assets given their custom data and shown), the others released; a floating
+ * origin keeps a chosen cell at the scene origin. Routes run cell by cell over the roads that
+ * join neighbours, to a cell or to the nearest destinations of a kind, and are followed as the
+ * player drives: OnCellChanged object[] { cell, entry waypoint } on entering a cell,
+ * OnPathUpdated (the route) on moving along it, OnTargetReached object[] { destination, route,
+ * target index, target count } at its end, OnNextTarget object[] { destination, route } from
+ * SetRouteTarget. Leaving the route routes again from there.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -217,7 +218,7 @@ public class IWManager : MonoBehaviour
 		{
 			IWAssetData ad = new IWAssetData();
 			ad.asset = a;
-			ad.custom = (custom != null && custom.Contains(a.name)) ? custom[a.name] : null;
+			ad.custom = (custom != null && custom.Contains(a.name)) ? custom[a.name] : a.SerializeCustom();
 			cd.assets.Add(ad);
 		}
 		_cells[key] = cd;
@@ -251,6 +252,7 @@ public class IWManager : MonoBehaviour
 		return CellAt(Mathf.RoundToInt(pos.x / CellSize) + _originX, Mathf.RoundToInt(pos.z / CellSize) + _originY);
 	}
 
+	// A disabled cell (the depot, while it holds the player) stays until it is enabled again.
 	void BuildAround(IWCell c)
 	{
 		foreach (IWCellData cd in _cells.Values)
@@ -260,7 +262,7 @@ public class IWManager : MonoBehaviour
 			{
 				Build(cd);
 			}
-			else if (!near && cd.built)
+			else if (!near && cd.built && cd.cell.enabled)
 			{
 				Release(cd);
 			}
@@ -273,6 +275,8 @@ public class IWManager : MonoBehaviour
 		cd.cell.gameObject.SetActive(true);
 		foreach (IWAssetData ad in cd.assets)
 		{
+			// As made from its prefab, active, while it takes its data; then shown as far as it is seen.
+			ad.asset.gameObject.SetActive(true);
 			ad.asset.DeSerializeCustom(ad.custom);
 			ad.asset.Show(InDrawDistance(ad.asset));
 		}

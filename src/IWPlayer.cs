@@ -1,6 +1,7 @@
 /*
  * Marks the player's vehicle in the world. IWManager keeps Cell (the cell under the vehicle) and
- * Waypoint (the road waypoint by which it came into that cell) up to date.
+ * Waypoint (the road waypoint by which it came into that cell, null when no road comes in on that
+ * side) up to date.
  */
 using UnityEngine;
 

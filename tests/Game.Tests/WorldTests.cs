@@ -35,10 +35,20 @@ namespace Game.Tests
 			get { return IWPlayer.Instance.Cell.GetKey(); }
 		}
 
-		private static bool Active(string path)
+		// A part of a world cell or of the vehicle (a path of child names), shown or not.
+		private static GameObject Part(string cell, string path)
 		{
-			GameObject go = Runner.Find(path);
-			return go != null && go.activeInHierarchy;
+			Transform t = cell == null ? IWPlayer.Instance.Transf : IWManager.Instance.Cells[cell].cell.transform;
+			foreach (string name in path.Split('/'))
+			{
+				t = SSTools.FindChildTransform(name, t, false);
+			}
+			return t.gameObject;
+		}
+
+		private static bool Shown(string cell, string path)
+		{
+			return Part(cell, path).activeInHierarchy;
 		}
 
 		private static int Km(IWManager.IWRouteData route)
@@ -68,7 +78,7 @@ namespace Game.Tests
 				Assert.Contains("HUD/DepotBtn/Label: Depot", screen);
 				Assert.Contains("HUD/RouteDistance: 1km", screen);
 				Assert.Contains("LifeSupportAmount: 40s", screen);
-				Assert.True(Active("0_2/ExitToSouth"));
+				Assert.True(Shown("0_2", "ExitToSouth"));
 				game.Do("goto 0_1/PatientNorth", "wait 2");
 				Assert.Contains("HUD/PatientBtn/Label: Patient", game.Show());
 				Assert.Equal(146, IWPatient.current.Number);
@@ -105,10 +115,10 @@ namespace Game.Tests
 
 				game.Do("tap GPS", "wait 1", "tap NavFuel", "wait 1");
 				Assert.Contains("HUD/RouteDistance: 1km", game.Show());
-				Assert.True(Active("0_1/Arrow"));
+				Assert.True(Shown("0_1", "Arrow"));
 				game.Do("goto FuelStation", "wait 2");
 				Assert.DoesNotContain("RouteDistance", game.Show());
-				Assert.True(Active("1_1/EnterLeftArrow"));
+				Assert.True(Shown("1_1", "EnterLeftArrow"));
 				Assert.Contains("HUD/FuelBtn/Label: Fuel", game.Show());
 
 				game.Do("goto 2_1", "wait 2", "tap GPS", "wait 1", "tap NavDepot", "wait 1");
@@ -122,11 +132,11 @@ namespace Game.Tests
 		{
 			using (GameRun game = World(null, () => LocalPlayer.Instance().AddItem(50)))
 			{
-				Assert.True(Active("0_2/Depot/Interior/Coffee"));
-				Assert.False(Active("0_2/Depot/Interior/Workshop"));
+				Assert.True(Shown("0_2", "Depot/Interior/Coffee"));
+				Assert.False(Shown("0_2", "Depot/Interior/Workshop"));
 				Assert.Equal(0.5f, IWClimate.Instance.TimeOfDay);
 				game.Do("goto 0_1", "wait 2");
-				Assert.False(Active("0_2/Depot/Interior"));
+				Assert.False(Shown("0_2", "Depot/Interior"));
 				Assert.DoesNotContain("DepotBtn", game.Show());
 				game.Do("goto Depot", "wait 2", "tap DepotBtn", "wait 4");
 				Assert.Contains("--- Menu ---", game.Show());
@@ -164,17 +174,19 @@ namespace Game.Tests
 		{
 			using (GameRun game = World())
 			{
+				// Out of the depot, whose inside keeps the clock at noon.
 				game.Do("goto 0_1", "wait 2");
 				IWClimate.Instance.SetTime(0.745f);
 				Assert.False(IWClimate.Instance.Night);
 				game.Do("wait 7");
 				Assert.True(IWClimate.Instance.Night);
-				Assert.False(Runner.Find("0_1/StreetLight1/Lamp").GetComponent<Light>().enabled);
+				// Street lights take the time of day as they come into view: those seen by day stay off.
+				Assert.False(Part("0_1", "StreetLight1/Lamp").GetComponent<Light>().enabled);
 				game.Do("goto 2_0", "wait 2");
-				Assert.True(Runner.Find("2_0/StreetLight1/Lamp").GetComponent<Light>().enabled);
+				Assert.True(Part("2_0", "StreetLight1/Lamp").GetComponent<Light>().enabled);
 
 				IWClimate.Instance.SwitchRain();
-				Assert.True(Active("Rain/OutsideRain"));
+				Assert.True(Shown(null, "Rain/OutsideRain"));
 				game.Do("tap Wipers");
 				Assert.Equal(SSTools.darkgreen, Runner.Find("HUD/Wipers").GetComponent<UIButton>().defaultColor);
 			}
