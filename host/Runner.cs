@@ -92,6 +92,18 @@ namespace Host
 					Input.SetAcceleration(new Vector3(Number(p[1]), Number(p[2]), Number(p[3])));
 					Frame();
 					break;
+				case "joystick":
+					Input.SetJoystickNames(new[] { p[1] });
+					break;
+				case "axis":
+					Input.SetAxis(p[1], Number(p[2]));
+					Frame();
+					break;
+				case "button":
+					Input.SetButtonDown(p[1]);
+					Frame();
+					Frame();
+					break;
 				case "goto":
 					Goto(p[1]);
 					break;
@@ -194,7 +206,21 @@ namespace Host
 			return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 		}
 
-		// The text screen: every active label's text with its object path.
+		private static string ColourName(Color c)
+		{
+			var names = new[] { ("white", Color.white), ("black", Color.black), ("red", Color.red), ("green", Color.green), ("blue", Color.blue), ("yellow", Color.yellow), ("grey", Color.grey), ("darkgreen", SSTools.darkgreen), ("orange", SSTools.orange) };
+			foreach (var (name, colour) in names)
+			{
+				if (c == colour)
+				{
+					return name;
+				}
+			}
+			return string.Format(CultureInfo.InvariantCulture, "{0:0.00} {1:0.00} {2:0.00} {3:0.00}", c.r, c.g, c.b, c.a);
+		}
+
+		// The text screen: every active label's text with its object path (with its colour when not white), the
+		// coloured widgets and buttons, the player's vehicle in the world and the traffic cars (WorldTraffic.Screen).
 		public static string Screen()
 		{
 			var lines = new List<string>();
@@ -202,7 +228,7 @@ namespace Host
 			{
 				if (l.enabled && !string.IsNullOrEmpty(l.text))
 				{
-					lines.Add(Path(l.transform) + ": " + l.text.Replace("\n", " | "));
+					lines.Add(Path(l.transform) + ": " + l.text.Replace("\n", " | ") + (l.color != Color.white ? " [" + ColourName(l.color) + "]" : ""));
 				}
 			}
 			foreach (TMPro.TMP_Text l in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>())
@@ -212,6 +238,29 @@ namespace Host
 					lines.Add(Path(l.transform) + ": " + l.text);
 				}
 			}
+			// Other widgets with a colour (or a fill, as a gauge's) of their own, buttons without a widget by theirs.
+			foreach (UIWidget w in UnityEngine.Object.FindObjectsOfType<UIWidget>())
+			{
+				UISprite s = w as UISprite;
+				string fill = s != null && s.fillAmount < 1f ? " " + (Math.Floor(s.fillAmount * 1000f) / 10f).ToString(CultureInfo.InvariantCulture) + "%" : "";
+				if (!(w is UILabel) && w.enabled && w.alpha > 0f && (fill.Length > 0 || w.color != Color.white))
+				{
+					lines.Add(Path(w.transform) + ":" + fill + " [" + ColourName(w.color) + "]");
+				}
+			}
+			foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
+			{
+				if (b.GetComponent<UIWidget>() == null && b.defaultColor != Color.white)
+				{
+					lines.Add(Path(b.transform) + ": [" + ColourName(b.defaultColor) + "]");
+				}
+			}
+			if (IWPlayer.Instance != null && IWPlayer.Instance.Cell != null)
+			{
+				Transform v = IWPlayer.Instance.Transf;
+				lines.Add(string.Format(CultureInfo.InvariantCulture, "Vehicle: {0} at {1:0.0}, {2:0.0} heading {3:0}", IWPlayer.Instance.Cell.GetKey(), v.position.x, v.position.z, v.eulerAngles.y));
+			}
+			lines.AddRange(WorldTraffic.Screen());
 			return "--- " + SceneManager.GetActiveScene().name + " ---\n" + string.Join("\n", lines) + "\n";
 		}
 	}

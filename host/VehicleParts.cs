@@ -1,7 +1,8 @@
-// The vehicles' parts for driving in the world: the driving-camera mounts (driver, top, and the chase view
-// that LocalPlayer.DriveCam 2 starts with), the standard
-// beacons (AlarmBeacons on the body; a beacons accessory replaces them), the "IWTrigger" zone that the world's
-// places sense, and the rain on the windscreen with its wipers.
+// The vehicles' parts for driving in the world: the driving-camera mounts (driver, top, the chase view that
+// LocalPlayer.DriveCam 2 starts with, and a fixed passenger-seat view with the cockpit shown), the dashboard
+// needles, the turn-signal lamps, the reverse light, a mirror, the standard beacons (AlarmBeacons on the body; a
+// beacons accessory replaces them) with the siren, the "IWTrigger" zone that the world's places sense, and the rain
+// on the windscreen with its wipers.
 using UnityEngine;
 
 namespace Host
@@ -16,12 +17,24 @@ namespace Host
 			{
 				Mount("CameraDriver", go, "FirstPersonCamera", new Vector3(-0.4f, 1.6f, 0.6f)),
 				Mount("CameraTop", go, "TopCamera", new Vector3(0f, 25f, -5f)),
-				chase
+				chase,
+				Mount("CameraPassenger", go, "FirstPersonObjects", new Vector3(0.4f, 1.6f, 0.4f))
 			};
+
+			vim.Dashboard = Build.Add<VehicleDashboard>("Dashboard", go);
+			vim.Dashboard.SpeedNeedle = Build.Make("SpeedNeedle", vim.Dashboard, false).transform;
+			vim.Dashboard.RpmNeedle = Build.Make("RpmNeedle", vim.Dashboard, false).transform;
+
+			TurnSignals signals = go.AddComponent<TurnSignals>();
+			signals.LeftLamps = new[] { Build.Make("IndicatorLeft", go, false) };
+			signals.RightLamps = new[] { Build.Make("IndicatorRight", go, false) };
+			go.AddComponent<ReverseLights>().ReverseMat = Build.Material("ReverseLight");
+			Build.Add<Camera>("Camera", Build.Add<VehicleMirror>("Mirror", go)).enabled = false;
 
 			AlarmBeacons beacons = go.AddComponent<AlarmBeacons>();
 			beacons.BlueLight = Build.Add<Light>("BeaconBlue", go);
 			beacons.RedLight = Build.Add<Light>("BeaconRed", go);
+			go.AddComponent<SoundController>().siren = Build.Add<AudioSource>("Siren", go);
 
 			GameObject zone = Build.Make("IWTrigger", go);
 			zone.tag = "IWTrigger";

@@ -43,9 +43,10 @@ namespace Host
 
 		private static T Body<T>(GameObject go, float mass) where T : VehicleInputManager
 		{
+			go.layer = WorldTraffic.VehicleLayer;	// the layer that traffic looks out for
 			go.AddComponent<Rigidbody>().mass = mass;
 			go.AddComponent<BoxCollider>().size = new Vector3(2f, 2.5f, 5.5f);
-			go.AddComponent<Drivetrain>();
+			go.AddComponent<Drivetrain>().autoReverse = true;	// the vehicle's own gearbox (GearboxType 0) reverses on the brake
 			go.AddComponent<FuelTank>();
 			Axles axles = go.AddComponent<Axles>();
 			axles.frontAxle.wheels = new[] { Wheel(go, "WheelFL"), Wheel(go, "WheelFR") };

@@ -36,7 +36,7 @@ namespace Host
 		private static HelpUI Help(Transform ui)
 		{
 			HelpUI d = Scenes.Dialog<HelpUI>("Help", ui);
-			Build.Label("Text", d, "Call for roadside help: 20 litres of fuel, and back on the road.");
+			Build.Label("Text", d, "Need help? Roadside help brings 20 litres of fuel.");
 			d.PayLbl = PayButtons(d, out d.AdLbl);
 			return d;
 		}
@@ -66,15 +66,15 @@ namespace Host
 			return pay;
 		}
 
-		// The reward counts up (reward, new items, bonus); the bonus button doubles it by an ad and the next
-		// emergency can be chosen at once.
+		// The reward counts up (reward, new items, bonus); the bonus button adds the ad value after an ad, the booster
+		// label shows while a credit booster doubles the pay, and the next emergency can be chosen at once.
 		private static RewardUI Reward(Transform ui)
 		{
 			RewardUI d = Scenes.Dialog<RewardUI>("Reward", ui);
 			d.Reward = Scroller("Reward", d);
 			d.Unlocks = Scroller("Unlocks", d);
 			d.Bonus = Scroller("Bonus", d);
-			d.ActiveBooster = new[] { Build.Make("Booster", d, false) };
+			d.ActiveBooster = new[] { Build.Label("Booster", d, "Credit booster x2").gameObject };
 			d.BoosterReward = Build.Label("BoosterReward", d);
 			d.Emergency = Emergency("Emergency", d, d, "OnNavigateEmergency");
 			d.AdLbl = Build.Label("Label", Build.Button("BonusBtn", d, d, "OnBonus"));

@@ -1,6 +1,7 @@
 // The driving controls of the HUD, one PlayerInput per input mode in InputMode order (the value of the
 // chosen input toggle): 0 tilt, 1 buttons, 2 steering wheel, 3 sliders. Each has the turn signals, the horn
-// and the gearboxes (index = gearbox type: 1 automatic D/R, 2 manual gears 1-5 and R) wired as the editor did.
+// and the gearboxes (index = gearbox type: 1 automatic D/R, 2 manual gears 1-5 and R, which PlayerInput.SetGear
+// lights, 3 manual with shifter: the gate of a gear stick, R and 1-5, which shows no lit gear) wired as the editor did.
 using UnityEngine;
 
 namespace Host
@@ -62,8 +63,19 @@ namespace Host
 			}
 			pi.Gears[5] = GearButton("GearR", manual, pi, "OnGear", "R");
 			pi.Gears[5].AddComponent<Tag>().IntValue = -1;
-			pi.Gearboxes = new GameObject[] { null, automatic, manual };
+			pi.Gearboxes = new GameObject[] { null, automatic, manual, Shifter(pi) };
 			return pi;
+		}
+
+		private static GameObject Shifter(PlayerInput pi)
+		{
+			GameObject shifter = Build.Make("Shifter", pi, false);
+			for (int g = -1; g < 5; g++)
+			{
+				string gear = g < 0 ? "R" : (g + 1).ToString();
+				GearButton("Gear" + gear, shifter, pi, "OnGear", gear).AddComponent<Tag>().IntValue = g;
+			}
+			return shifter;
 		}
 
 		private static GameObject GearButton(string name, GameObject parent, PlayerInput pi, string method, string text)

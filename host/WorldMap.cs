@@ -14,7 +14,7 @@ namespace Host
 
 		public static IWCell[] Cells()
 		{
-			return new[] { Crossing(), Field(), Depot(), Hospital(), FuelStation(), CarWash(), TollGate() };
+			return new[] { Crossing(), Field(), Depot(), Hospital(), FuelStation(), CarWash(), TollGate("TollGate"), TollGate("Ferry") };
 		}
 
 		private static IWCell Crossing()
@@ -110,12 +110,13 @@ namespace Host
 			return Build.Prefab("CarWash", go => Service<IWCarWash>("CarWash", Road<IWCell>(go), new Vector3(6f, 0f, -20f))).GetComponent<IWCell>();
 		}
 
-		// The toll gate stands on the west road: its barrier turns up (TweenRotation) when paid.
-		private static IWCell TollGate()
+		// The toll gate (or the ferry's, which the map's data makes one) stands on the west road: its barrier turns
+		// up (TweenRotation) when paid.
+		private static IWCell TollGate(string name)
 		{
-			return Build.Prefab("TollGate", go =>
+			return Build.Prefab(name, go =>
 			{
-				IWTollGate gate = Service<IWTollGate>("TollGate", Road<IWCell>(go), new Vector3(-25f, 0f, 0f));
+				IWTollGate gate = Service<IWTollGate>(name, Road<IWCell>(go), new Vector3(-25f, 0f, 0f));
 				gate.Gate = Build.Make("Barrier", gate).transform;
 				TweenRotation turn = gate.Gate.gameObject.AddComponent<TweenRotation>();
 				turn.to = new Vector3(0f, 0f, 80f);
@@ -158,7 +159,8 @@ namespace Host
 		}
 
 		// The cell, its ground and its roads: at each side an entry waypoint on the right-hand lane heading in,
-		// which leads on to the exits of the other sides, and an exit waypoint on the other lane heading out.
+		// which leads on to the exits of the other sides, and an exit waypoint on the other lane heading out
+		// (WorldTraffic.Roads puts the lanes through the middle between them, and the traffic lights).
 		private static T Cell<T>(GameObject go, params IWDirection[] roads) where T : IWCell
 		{
 			T cell = go.AddComponent<T>();
@@ -181,6 +183,7 @@ namespace Host
 			{
 				entry.waypoint.Destinations = System.Array.ConvertAll(System.Array.FindAll(cell.Exits, e => e.direction != entry.direction), e => e.waypoint);
 			}
+			WorldTraffic.Roads(cell);
 			return cell;
 		}
 

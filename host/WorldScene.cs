@@ -29,7 +29,7 @@ namespace Host
 			minimap.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
 			minimap.enabled = false;
 			minimap.gameObject.AddComponent<IWMinimap>();
-			Build.Add<TrafficSystem>("TrafficSystem");
+			Build.Add<TrafficSystem>("TrafficSystem").Prefabs = WorldTraffic.Cars();
 
 			GameObject ui = Build.Make("UI Root");
 			ui.transform.position = new Vector3(0f, 5000f, 0f);

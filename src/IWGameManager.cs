@@ -759,7 +759,7 @@ public class IWGameManager : CarGameManager
         GameMenuHelper gmh = GameMenuHelper.Instance;
         gmh.CameraName.text = string.Format("{0}", _local.DriveCam + 1);
 
-        PlayerInput pi = PlayerInput[(int)_local.InputMode];
+        PlayerInput pi = IsGamepad() ? _gamepadInput : PlayerInput[(int)_local.InputMode];
         GearboxType type = _local.Gearbox;
         if(!_local.RealGameplay) {
             type = TestGearbox;
@@ -1446,7 +1446,7 @@ public class IWGameManager : CarGameManager
     {
         if(r.IsResponseSuccess()) {
             _local.Token = SSTools.GetDictString("token", r.Dict);
-            _gmh.Reward.UpdateAdStatus(_local.Ads.IsRewardedVideoReady(), _local.AdValue, true);
+            _gmh.Reward.UpdateAdStatus(_local.Ads.IsRewardedVideoReady(), _api.Booster ? _local.AdValue * 2 : _local.AdValue, true);
         } else {
             HandleResponseError(r);
         }

@@ -110,7 +110,7 @@ public class SimpleTraffic : MonoBehaviour
 		}
 		// Update speed
 		float newSpeedLimit = _speedLimit / 3.6f;
-		if (_desiredSpeed > _speedLimit)
+		if (_desiredSpeed > newSpeedLimit)
 		{
 			_desiredSpeed = Mathf.MoveTowards(_desiredSpeed, newSpeedLimit, Time.deltaTime * 4);
 		}

@@ -2,9 +2,12 @@
  * Runs the traffic cars. While it runs it keeps up to MaxCars cars (copies of Prefabs) on the
  * roads around the player: once a second a car starts at an entry waypoint of the player's cell
  * or a built neighbour, heading for that waypoint, where the waypoint is not in the player's face,
- * not next to another car and allowed by the custom safe check. Cars go (RemoveRunning) at the
- * end of their road or when far from the player. Suspend stops the cars and the spawning, Resume
- * starts both again, Clear removes every car. It starts suspended.
+ * not next to another car and allowed by the custom safe check. The roads go on across the cells:
+ * each exit leads to the neighbour's entry on that side, and an exit with no road beyond is closed
+ * to traffic (negative SpeedLimit), as is a waypoint that leads only to closed ones. Cars go
+ * (RemoveRunning) at the end of their road, when far from the player or when their way lies in no
+ * built cell. Suspend stops the cars and the spawning, Resume starts both again, Clear removes
+ * every car. It starts suspended.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,6 +28,7 @@ public class TrafficSystem : MonoBehaviour
 	private bool _suspended = true;
 	private SSTools.IsCallbackArg _safeCheck;
 	private float _nextSpawn;
+	private bool _linked;
 
 	public static TrafficSystem Instance()
 	{
@@ -74,11 +78,12 @@ public class TrafficSystem : MonoBehaviour
 			return;
 
 		_nextSpawn = Time.time + SpawnTime;
+		LinkRoads();
 		Vector3 player = IWPlayer.Instance.Transf.position;
 		_running.RemoveAll(car => car == null);
 		foreach (GameObject car in _running.ToArray())
 		{
-			if ((car.transform.position - player).sqrMagnitude > RemoveDistance * RemoveDistance)
+			if ((car.transform.position - player).sqrMagnitude > RemoveDistance * RemoveDistance || IsLost(car))
 			{
 				RemoveRunning(car);
 			}
@@ -92,6 +97,86 @@ public class TrafficSystem : MonoBehaviour
 				Spawn(wp);
 			}
 		}
+	}
+
+	void LinkRoads()
+	{
+		IWManager iw = IWManager.Instance;
+		if (_linked || iw == null || !iw.IsReady())
+			return;
+
+		_linked = true;
+		foreach (IWManager.IWCellData cd in iw.Cells.Values)
+		{
+			foreach (IWRoadData exit in cd.cell.Exits)
+			{
+				TrafficWaypoint entry = Entry(Neighbour(cd.cell, exit.direction), Opposite(exit.direction));
+				exit.waypoint.Destinations = (entry != null) ? new TrafficWaypoint[] { entry } : new TrafficWaypoint[0];
+				if (entry == null)
+					exit.waypoint.SpeedLimit = -1f;
+			}
+		}
+		// A waypoint that leads only to closed ones is closed too.
+		for (bool closed = true; closed; )
+		{
+			closed = false;
+			foreach (TrafficWaypoint wp in iw.GetComponentsInChildren<TrafficWaypoint>(true))
+			{
+				if (wp.SpeedLimit >= 0f && wp.Destinations.Length > 0 && System.Array.TrueForAll(wp.Destinations, d => d.SpeedLimit < 0f))
+				{
+					wp.SpeedLimit = -1f;
+					closed = true;
+				}
+			}
+		}
+	}
+
+	static IWCell Neighbour(IWCell c, IWDirection side)
+	{
+		switch (side)
+		{
+			case IWDirection.IWNorth: return c.North;
+			case IWDirection.IWSouth: return c.South;
+			case IWDirection.IWWest: return c.West;
+			case IWDirection.IWEast: return c.East;
+		}
+		return null;
+	}
+
+	static IWDirection Opposite(IWDirection side)
+	{
+		switch (side)
+		{
+			case IWDirection.IWNorth: return IWDirection.IWSouth;
+			case IWDirection.IWSouth: return IWDirection.IWNorth;
+			case IWDirection.IWWest: return IWDirection.IWEast;
+		}
+		return IWDirection.IWWest;
+	}
+
+	static TrafficWaypoint Entry(IWCell c, IWDirection side)
+	{
+		if (c == null)
+			return null;
+		foreach (IWRoadData rd in c.Entries)
+		{
+			if (rd.direction == side)
+				return rd.waypoint;
+		}
+		return null;
+	}
+
+	// A car whose way (the waypoints it heads for) lies in no built cell.
+	bool IsLost(GameObject car)
+	{
+		TrafficLogic tl = car.GetComponent<TrafficLogic>();
+		SimpleTraffic st = car.GetComponent<SimpleTraffic>();
+		foreach (IWManager.IWCellData cd in IWManager.Instance.Cells.Values)
+		{
+			if (cd.built && ((tl && tl.IsDepending(cd.cell.transform)) || (st && st.IsDepending(cd.cell.transform))))
+				return false;
+		}
+		return true;
 	}
 
 	TrafficWaypoint PickStart(IWCell cell, Vector3 player)

@@ -555,7 +555,7 @@ public class VehicleInputManager : CarController
 		FuelTank tank = GetComponent<FuelTank>();
 		if( tank )
 		{
-			tank.tankCapacity = vp.Tank;
+			tank.tankCapacity = vp.GetTankCapacity();
 			tank.currentFuel = vp.Fuel;
 		}
 

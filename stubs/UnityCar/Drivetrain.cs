@@ -3,8 +3,10 @@
 // gearRatios holds the reverse gears (negative), neutral (0) and the forward gears, in that order; firstReverse,
 // neutral and first index them. The engine's torque follows the torque curve between its lowest (idle) and
 // highest rpm. An automatic gearbox shifts up near the top of the rpm range and down low in it; each shift
-// takes shiftTime, without drive. Fuel is drawn from the first fuel tank that holds some; when the tanks are
-// empty the engine stops (a vehicle without a tank needs no fuel).
+// takes shiftTime, without drive, and so does a grind of the gears (grindGears, set by the driver's code, clears
+// itself after it). velo is the speed in either direction, as the callers test `velo > 1` for "moving". Fuel is
+// drawn from the first fuel tank that holds some; when the tanks are empty the engine stops (a vehicle without a
+// tank needs no fuel).
 using System;
 using UnityEngine;
 
@@ -35,8 +37,9 @@ public class Drivetrain : MonoBehaviour
 	float _idleRpm = 800f;
 	float _maxRpm = 6000f;
 	float _shiftTimer;
+	float _grindTimer;
 
-	public float velo { get; internal set; }			// m/s along the vehicle's forward axis, negative backwards
+	public float velo { get; internal set; }			// m/s, forwards or backwards
 	public float FakeVeloKmh { get; internal set; }		// the speed shown, km/h
 	public float rpm { get; internal set; }
 	public bool burnClutch { get; internal set; }
@@ -130,16 +133,19 @@ public class Drivetrain : MonoBehaviour
 	// Force at the wheels (N, signed like the gear) for a throttle of 0..1.
 	internal float DriveForce(float throttle)
 	{
-		if (_shiftTimer > 0 || !HasFuel || rpm >= _maxRpm)
+		if (_shiftTimer > 0 || grindGears || !HasFuel || rpm >= _maxRpm)
 			return 0f;
 		return throttle * TorqueAt(rpm) * Ratio / WheelRadius;
 	}
 
 	internal void UpdateState(float speed, float throttle, float deltaTime)
 	{
-		velo = speed;
-		FakeVeloKmh = Mathf.Abs(speed) * 3.6f;
+		velo = Mathf.Abs(speed);
+		FakeVeloKmh = velo * 3.6f;
 		_shiftTimer -= deltaTime;
+		_grindTimer = grindGears ? _grindTimer + deltaTime : 0f;
+		if (_grindTimer > shiftTime)
+			grindGears = false;
 
 		float wheelRpm = Mathf.Abs(speed) / WheelRadius * 60f / (2f * Mathf.PI);
 		float geared = wheelRpm * Mathf.Abs(Ratio);

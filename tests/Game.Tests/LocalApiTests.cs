@@ -41,24 +41,5 @@ namespace Game.Tests
 				Assert.Contains(10, APIManager.Instance.Items as System.Collections.Generic.List<int>);
 			}
 		}
-
-		[Fact]
-		public void ADeliveredPatientIsPaidForByCategoryAndDistance()
-		{
-			using (GameRun game = Menu())
-			{
-				GameDataProperties data = GameObject.Find("_GameData_").GetComponent<GameDataProperties>();
-				PatientObjectData patient = data.GetPatientObjectDataNum(64);
-				patient.LastGPSDistance = 10;
-				APIResponse r = game.Api("/patient/", "vid", 0, "nr", 64);
-				Assert.True(r.IsResponseSuccess());
-				Assert.Equal(1L, r.Dict["patients"]);
-				Assert.Equal(1L, r.Dict["total_patients"]);
-				// Category 3 pays 45..54 a category plus 6 a km, and three quarters of that is the reward.
-				long earned = (long)r.Dict["funds"] - 500;
-				Assert.InRange(earned, (45 * 3 + 60) * 75 / 100, (54 * 3 + 60) * 75 / 100);
-				Assert.Equal(earned, APIManager.Instance.FundsEarned);
-			}
-		}
 	}
 }

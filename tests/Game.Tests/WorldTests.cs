@@ -77,7 +77,7 @@ namespace Game.Tests
 				Assert.Equal("0_2", Cell);
 				Assert.Contains("HUD/DepotBtn/Label: Depot", screen);
 				Assert.Contains("HUD/RouteDistance: 1km", screen);
-				Assert.Contains("LifeSupportAmount: 40s", screen);
+				Assert.Matches(@"LifeSupportAmount: (40|39)s", screen);   // counted in real seconds
 				Assert.True(Shown("0_2", "ExitToSouth"));
 				game.Do("goto 0_1/PatientNorth", "wait 2");
 				Assert.Contains("HUD/PatientBtn/Label: Patient", game.Show());
