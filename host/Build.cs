@@ -2,7 +2,6 @@
 // and woken together by Finish(), so every inspector field is set before Awake runs, as when a scene loads.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -133,21 +132,6 @@ namespace Host
 		public static Material Material(string name)
 		{
 			return new Material(Shader.Find("Standard")) { name = name };
-		}
-
-		// Sets a serialised private field, as the inspector does.
-		public static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

@@ -130,7 +130,7 @@ namespace Host
 			GameObject found = null;
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			{
-				if (t.name == name || Path(t).EndsWith("/" + name))
+				if (Named(t, name))
 				{
 					found = t.gameObject;
 				}
@@ -193,12 +193,17 @@ namespace Host
 			}
 			foreach (Transform t in IWManager.Instance.GetComponentsInChildren<Transform>(true))
 			{
-				if (t.name == name || Path(t).EndsWith("/" + name))
+				if (Named(t, name))
 				{
 					return t.gameObject;
 				}
 			}
 			return null;
+		}
+
+		private static bool Named(Transform t, string name)
+		{
+			return t.name == name || Path(t).EndsWith("/" + name);
 		}
 
 		public static string Path(Transform t)

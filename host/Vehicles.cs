@@ -8,21 +8,21 @@ namespace Host
 	{
 		public static GameObject Ambulance()
 		{
-			return Build.Prefab("Ambulance", go =>
-			{
-				AmbulanceVehicle vim = Body<AmbulanceVehicle>(go, 2600f);
-				PatientCompartment(vim);
-				Accessories(vim, 60);
-			});
+			return Vehicle("Ambulance", 2600f, 60);
 		}
 
 		public static GameObject Van()
 		{
-			return Build.Prefab("Rescue Van", go =>
+			return Vehicle("Rescue Van", 3000f, 70);
+		}
+
+		private static GameObject Vehicle(string name, float mass, int firstAccessory)
+		{
+			return Build.Prefab(name, go =>
 			{
-				AmbulanceVehicle vim = Body<AmbulanceVehicle>(go, 3000f);
+				AmbulanceVehicle vim = Body(go, mass);
 				PatientCompartment(vim);
-				Accessories(vim, 70);
+				Accessories(vim, firstAccessory);
 			});
 		}
 
@@ -41,7 +41,7 @@ namespace Host
 			Build.Make("Ventilator", defib, false);
 		}
 
-		private static T Body<T>(GameObject go, float mass) where T : VehicleInputManager
+		private static AmbulanceVehicle Body(GameObject go, float mass)
 		{
 			go.layer = WorldTraffic.VehicleLayer;	// the layer that traffic looks out for
 			go.AddComponent<Rigidbody>().mass = mass;
@@ -51,7 +51,7 @@ namespace Host
 			Axles axles = go.AddComponent<Axles>();
 			axles.frontAxle.wheels = new[] { Wheel(go, "WheelFL"), Wheel(go, "WheelFR") };
 			axles.rearAxle.wheels = new[] { Wheel(go, "WheelRL"), Wheel(go, "WheelRR") };
-			T vim = go.AddComponent<T>();
+			AmbulanceVehicle vim = go.AddComponent<AmbulanceVehicle>();
 			MeshRenderer body = Build.Add<MeshRenderer>("Body", go);
 			body.sharedMaterials = new[] { Build.Material("Paint"), Build.Material("Glass") };
 			vim.PaintDirtTargets = new Renderer[] { body };

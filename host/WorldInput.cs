@@ -58,11 +58,9 @@ namespace Host
 			pi.Gears = new GameObject[6];
 			for (int g = 0; g < 5; g++)
 			{
-				pi.Gears[g] = GearButton("Gear" + (g + 1), manual, pi, "OnGear", (g + 1).ToString());
-				pi.Gears[g].AddComponent<Tag>().IntValue = g;
+				pi.Gears[g] = Gear(manual, pi, g);
 			}
-			pi.Gears[5] = GearButton("GearR", manual, pi, "OnGear", "R");
-			pi.Gears[5].AddComponent<Tag>().IntValue = -1;
+			pi.Gears[5] = Gear(manual, pi, -1);
 			pi.Gearboxes = new GameObject[] { null, automatic, manual, Shifter(pi) };
 			return pi;
 		}
@@ -72,10 +70,18 @@ namespace Host
 			GameObject shifter = Build.Make("Shifter", pi, false);
 			for (int g = -1; g < 5; g++)
 			{
-				string gear = g < 0 ? "R" : (g + 1).ToString();
-				GearButton("Gear" + gear, shifter, pi, "OnGear", gear).AddComponent<Tag>().IntValue = g;
+				Gear(shifter, pi, g);
 			}
 			return shifter;
+		}
+
+		// The button of gear g (its Tag; -1 is reverse), named and labelled R, 1, 2...
+		private static GameObject Gear(GameObject parent, PlayerInput pi, int g)
+		{
+			string gear = g < 0 ? "R" : (g + 1).ToString();
+			GameObject b = GearButton("Gear" + gear, parent, pi, "OnGear", gear);
+			b.AddComponent<Tag>().IntValue = g;
+			return b;
 		}
 
 		private static GameObject GearButton(string name, GameObject parent, PlayerInput pi, string method, string text)

@@ -8,7 +8,7 @@ namespace Host
 {
 	public static class WorldMap
 	{
-		private const int GroundLayer = 12;
+		public const int GroundLayer = 12;
 
 		private static readonly IWDirection[] _all = { IWDirection.IWNorth, IWDirection.IWSouth, IWDirection.IWWest, IWDirection.IWEast };
 
@@ -187,7 +187,7 @@ namespace Host
 			return cell;
 		}
 
-		private static string Name(IWDirection side)
+		public static string Name(IWDirection side)
 		{
 			return side.ToString().Substring(2);
 		}
@@ -213,7 +213,7 @@ namespace Host
 			return wp;
 		}
 
-		private static BoxCollider Trigger(GameObject go, Vector3 size)
+		public static BoxCollider Trigger(GameObject go, Vector3 size)
 		{
 			BoxCollider box = go.AddComponent<BoxCollider>();
 			box.isTrigger = true;

@@ -12,7 +12,6 @@ namespace Host
 	{
 		public const int VehicleLayer = 10;
 		public const int TrafficLayer = 13;
-		private const int GroundLayer = 12;
 
 		private static readonly LayerMask _seen = (1 << TrafficLayer) | (1 << VehicleLayer);
 
@@ -44,7 +43,7 @@ namespace Host
 				MeshRenderer body = Body(go, 1000f);
 				SimpleTraffic car = go.AddComponent<SimpleTraffic>();
 				car.Wheels = new Transform[0];
-				car.Ground = 1 << GroundLayer;
+				car.Ground = 1 << WorldMap.GroundLayer;
 				car.Traffic = _seen;
 				car.GroundOffset = 0f;
 				car.RaycastOrigin = Point("Front", go, 0f);
@@ -87,20 +86,20 @@ namespace Host
 			for (int i = 0; i < outs.Length; i++)
 			{
 				TrafficWaypoint exit = cell.Exits[i].waypoint;
-				outs[i] = Waypoint("Out" + Side(cell.Exits[i].direction), cell, exit.transform, -36f);
+				outs[i] = Waypoint("Out" + WorldMap.Name(cell.Exits[i].direction), cell, exit.transform, -36f);
 				outs[i].Destinations = new[] { exit };
 			}
 			var sets = new List<TrafficSet>();
 			TrafficManager tm = cell.Entries.Length > 2 ? Build.Add<TrafficManager>("TrafficLights", cell) : null;
 			foreach (IWRoadData entry in cell.Entries)
 			{
-				TrafficWaypoint stop = Waypoint("In" + Side(entry.direction), cell, entry.waypoint.transform, 36f);
+				TrafficWaypoint stop = Waypoint("In" + WorldMap.Name(entry.direction), cell, entry.waypoint.transform, 36f);
 				stop.SpeedLimit = 30f;
-				stop.Destinations = System.Array.FindAll(outs, o => o.name != "Out" + Side(entry.direction));
+				stop.Destinations = System.Array.FindAll(outs, o => o.name != "Out" + WorldMap.Name(entry.direction));
 				entry.waypoint.Destinations = new[] { stop };
 				if (tm != null)
 				{
-					sets.Add(new TrafficSet { Lights = new[] { Light(Side(entry.direction), tm, stop.transform) }, Waypoints = new[] { stop } });
+					sets.Add(new TrafficSet { Lights = new[] { Light(WorldMap.Name(entry.direction), tm, stop.transform) }, Waypoints = new[] { stop } });
 				}
 			}
 			if (tm != null)
@@ -110,21 +109,13 @@ namespace Host
 			}
 		}
 
-		private static string Side(IWDirection side)
-		{
-			return side.ToString().Substring(2);
-		}
-
 		// A waypoint `ahead` metres along the way of `from`, on the same lane.
 		private static TrafficWaypoint Waypoint(string name, IWCell cell, Transform from, float ahead)
 		{
 			TrafficWaypoint wp = Build.Add<TrafficWaypoint>(name, cell);
 			wp.transform.localRotation = from.localRotation;
 			wp.transform.localPosition = from.localPosition + from.localRotation * new Vector3(0f, 0f, ahead);
-			BoxCollider box = wp.gameObject.AddComponent<BoxCollider>();
-			box.isTrigger = true;
-			box.center = new Vector3(0f, 1f, 0f);
-			box.size = new Vector3(4f, 2f, 1f);
+			WorldMap.Trigger(wp.gameObject, new Vector3(4f, 2f, 1f));
 			return wp;
 		}
 

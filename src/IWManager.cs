@@ -391,7 +391,7 @@ public class IWManager : MonoBehaviour
 		}
 	}
 
-	static TrafficWaypoint EntryWaypoint(IWCell c, IWDirection side)
+	public static TrafficWaypoint EntryWaypoint(IWCell c, IWDirection side)
 	{
 		foreach (IWRoadData rd in c.Entries)
 		{
@@ -598,7 +598,7 @@ public class IWManager : MonoBehaviour
 		}
 	}
 
-	static IWCell Neighbour(IWCell c, IWDirection side)
+	public static IWCell Neighbour(IWCell c, IWDirection side)
 	{
 		switch (side)
 		{
@@ -609,7 +609,7 @@ public class IWManager : MonoBehaviour
 		}
 	}
 
-	static IWDirection Opposite(IWDirection side)
+	public static IWDirection Opposite(IWDirection side)
 	{
 		switch (side)
 		{

@@ -110,7 +110,8 @@ public class TrafficSystem : MonoBehaviour
 		{
 			foreach (IWRoadData exit in cd.cell.Exits)
 			{
-				TrafficWaypoint entry = Entry(Neighbour(cd.cell, exit.direction), Opposite(exit.direction));
+				IWCell next = IWManager.Neighbour(cd.cell, exit.direction);
+				TrafficWaypoint entry = (next != null) ? IWManager.EntryWaypoint(next, IWManager.Opposite(exit.direction)) : null;
 				exit.waypoint.Destinations = (entry != null) ? new TrafficWaypoint[] { entry } : new TrafficWaypoint[0];
 				if (entry == null)
 					exit.waypoint.SpeedLimit = -1f;
@@ -129,41 +130,6 @@ public class TrafficSystem : MonoBehaviour
 				}
 			}
 		}
-	}
-
-	static IWCell Neighbour(IWCell c, IWDirection side)
-	{
-		switch (side)
-		{
-			case IWDirection.IWNorth: return c.North;
-			case IWDirection.IWSouth: return c.South;
-			case IWDirection.IWWest: return c.West;
-			case IWDirection.IWEast: return c.East;
-		}
-		return null;
-	}
-
-	static IWDirection Opposite(IWDirection side)
-	{
-		switch (side)
-		{
-			case IWDirection.IWNorth: return IWDirection.IWSouth;
-			case IWDirection.IWSouth: return IWDirection.IWNorth;
-			case IWDirection.IWWest: return IWDirection.IWEast;
-		}
-		return IWDirection.IWWest;
-	}
-
-	static TrafficWaypoint Entry(IWCell c, IWDirection side)
-	{
-		if (c == null)
-			return null;
-		foreach (IWRoadData rd in c.Entries)
-		{
-			if (rd.direction == side)
-				return rd.waypoint;
-		}
-		return null;
 	}
 
 	// A car whose way (the waypoints it heads for) lies in no built cell.

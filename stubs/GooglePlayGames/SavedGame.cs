@@ -1,6 +1,6 @@
 // Stand-in for GooglePlayGames.BasicApi.SavedGame (Google Play Games saved games), kept as files in the data
 // folder (Application.persistentDataPath, i.e. GAME_DATA_DIR): the data of a saved game in <data>/<filename>,
-// its metadata (description, played time, last change) in <data>/<filename>.meta.json beside it.
+// its metadata (description, played time) in <data>/<filename>.meta.json beside it.
 // Open gives the open metadata (a new, empty one for a name never committed); ReadBinaryData reads the data
 // (empty when none); CommitUpdate writes data and metadata and closes the metadata; Delete removes both files.
 // Callbacks run at once, inside the call. A file name outside [a-zA-Z0-9-._~]{1,100} or metadata that is not
@@ -33,7 +33,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 		string Filename { get; }
 		string Description { get; }
 		TimeSpan TotalTimePlayed { get; }
-		DateTime LastModifiedTimestamp { get; }
 	}
 
 	public class SavedGameMetadataUpdate
@@ -79,7 +78,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 		[JsonIgnore] public string Filename { get; set; }
 		public string Description { get; set; }
 		public TimeSpan TotalTimePlayed { get; set; }
-		public DateTime LastModifiedTimestamp { get; set; }
 	}
 
 	class FileSavedGameClient : ISavedGameClient
@@ -153,8 +151,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 			{
 				Filename = metadata.Filename,
 				Description = updateForMetadata.UpdatedDescription ?? metadata.Description,
-				TotalTimePlayed = updateForMetadata.UpdatedPlayedTime ?? metadata.TotalTimePlayed,
-				LastModifiedTimestamp = DateTime.Now
+				TotalTimePlayed = updateForMetadata.UpdatedPlayedTime ?? metadata.TotalTimePlayed
 			};
 			try
 			{

@@ -12,16 +12,6 @@ public class UIHelper
 
 	public static UIHelper Instance => _instance ??= new UIHelper();
 
-	public bool Contains(GameObject go)
-	{
-		if (go == null)
-			return false;
-		if (_objects.Contains(go))
-			return true;
-		UIWidget w = go.GetComponent<UIWidget>();
-		return w != null && _widgets.ContainsKey(w);
-	}
-
 	public void Add(GameObject go)
 	{
 		if (go != null && !_objects.Contains(go))

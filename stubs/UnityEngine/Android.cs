@@ -10,9 +10,6 @@ namespace UnityEngine
 		static T Empty<T>() => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("java.lang.Object") : default;
 
 		public T Call<T>(string methodName, params object[] args) => Empty<T>();
-		public void Call(string methodName, params object[] args)
-		{
-		}
 		public T Get<T>(string fieldName) => Empty<T>();
 		public T GetStatic<T>(string fieldName) => Empty<T>();
 		public void Dispose()

@@ -15,7 +15,6 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
@@ -55,12 +54,8 @@ namespace UnityEngine
 		public float speed = 1f;
 
 		public void SetBool(string name, bool value) => _parameters[name] = value;
-		public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is bool b && b;
 		public void SetTrigger(string name) => _parameters[name] = true;
 		public void SetInteger(string name, int value) => _parameters[name] = value;
-		public int GetInteger(string name) => _parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-		public void SetFloat(string name, float value) => _parameters[name] = value;
-		public float GetFloat(string name) => _parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
 		{

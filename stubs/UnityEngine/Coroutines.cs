@@ -28,16 +28,6 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float Seconds;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			Seconds = time;
-		}
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
 	}
@@ -108,7 +98,7 @@ namespace UnityEngine
 				}
 				c.Waiting = y;
 				c.Frame = Time.frameCount;
-				c.Until = y is WaitForSeconds w ? Time.time + w.Seconds : y is WaitForSecondsRealtime r ? Time.realtimeSinceStartup + r.Seconds : 0f;
+				c.Until = y is WaitForSeconds w ? Time.time + w.Seconds : 0f;
 				return;
 			}
 		}
@@ -128,7 +118,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			return c.Waiting is WaitForSeconds ? Time.time + 1e-5f >= c.Until : c.Waiting is WaitForSecondsRealtime ? Time.realtimeSinceStartup + 1e-5f >= c.Until : true;
+			return c.Waiting is WaitForSeconds ? Time.time + 1e-5f >= c.Until : true;
 		}
 
 		// After Update (endOfFrame false) and at the end of the frame (true)

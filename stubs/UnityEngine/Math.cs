@@ -68,13 +68,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Set(float newX, float newY, float newZ)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-		}
-
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
@@ -326,7 +319,6 @@ namespace UnityEngine
 		public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-		public static float PingPong(float t, float length) => length - Abs(Repeat(t, length * 2f) - length);
 
 		static float DeltaAngle(float current, float target)
 		{
@@ -370,7 +362,6 @@ namespace UnityEngine
 		public static Color blue => new Color(0f, 0f, 1f, 1f);
 		public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
 		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -396,9 +387,7 @@ namespace UnityEngine
 			_extents = size * 0.5f;
 		}
 
-		public Vector3 center { get => _center; set => _center = value; }
 		public Vector3 extents { get => _extents; set => _extents = value; }
-		public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
 		public Vector3 min => _center - _extents;
 		public Vector3 max => _center + _extents;
 
@@ -414,12 +403,6 @@ namespace UnityEngine
 		{
 			Encapsulate(b.min);
 			Encapsulate(b.max);
-		}
-
-		public bool Contains(Vector3 p)
-		{
-			Vector3 lo = min, hi = max;
-			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
 		}
 
 		public bool Intersects(Bounds b)

@@ -158,7 +158,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
-		public Color color = Color.white;
 		public LightShadows shadows;
 		public Flare flare;
 		public int cullingMask = -1;
@@ -168,7 +167,6 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60f;
 		public float farClipPlane = 1000f;
-		public int cullingMask = -1;
 
 		public static Camera main => Engine.FindObjects(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c._enabled && c.tag == "MainCamera");
 
@@ -194,17 +192,11 @@ namespace UnityEngine
 		public float startSpeed = 5f;
 		public Color startColor = Color.white;
 		internal float _startSizeMultiplier = 1f, _startSpeedMultiplier = 1f, _startLifetimeMultiplier = 1f;
-		[System.NonSerialized] bool _playing = true;
 
-		public bool isPlaying => _playing;
 		public MainModule main => new MainModule(this);
 
 		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
 		{
-			foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this })
-			{
-				p._playing = false;
-			}
 		}
 
 		public int GetCollisionEvents(GameObject go, List<ParticleCollisionEvent> collisionEvents)

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal byte[] _bytes = new byte[0];
 
 		public string text => Encoding.UTF8.GetString(_bytes);
-		public byte[] bytes => (byte[])_bytes.Clone();
 	}
 
 	public class ScriptableObject : Object

@@ -14,20 +14,7 @@ namespace Game.Tests
 		// A new game driving with the input and gearbox toggles of the Controls sheet (and a gamepad, when named).
 		private static GameRun Drive(string input, string gearbox, string joystick = null)
 		{
-			var game = new GameRun();
-			game.Runner.Start();
-			game.Do("wait 14", "tap MessageBox/OkBtn");
-			if (joystick != null)
-			{
-				game.Do("joystick " + joystick);
-			}
-			game.Do("tap StartBtn", "wait 2", "tap " + input, "tap " + gearbox, "tap PlayBtn");
-			for (int i = 0; i < 900 && (IWPlayer.Instance == null || IWPlayer.Instance.Cell == null); i++)
-			{
-				game.Runner.Frame();
-			}
-			game.Do("wait 1.5");
-			return game;
+			return GameRun.StartDriving(null, joystick != null ? g => g.Do("joystick " + joystick) : null, input, gearbox);
 		}
 
 		private static Transform Vehicle

@@ -12,26 +12,6 @@ namespace Game.Tests
 {
 	public class EmergencyTests
 	{
-		// Start driving from the menu of a new game (or of the save in `folder`), until the vehicle is in the depot;
-		// `beforeStart` runs in the menu.
-		private static GameRun World(string folder = null, Action<GameRun> beforeStart = null)
-		{
-			var game = new GameRun(folder);
-			game.Runner.Start();
-			game.Do("wait 14", "tap MessageBox/OkBtn");
-			if (beforeStart != null)
-			{
-				beforeStart(game);
-			}
-			game.Do("tap StartBtn", "wait 2", "tap PlayBtn");
-			for (int i = 0; i < 900 && (IWPlayer.Instance == null || IWPlayer.Instance.Cell == null); i++)
-			{
-				game.Runner.Frame();
-			}
-			game.Do("wait 1.5");
-			return game;
-		}
-
 		private static GameDataProperties Data
 		{
 			get { return GameObject.Find("_GameData_").GetComponent<GameDataProperties>(); }
@@ -72,7 +52,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job30AStoppedAmbulancePicksUpThePatientOnLifeSupportAndHeadsForHospital()
 		{
-			using (GameRun game = World())
+			using (GameRun game = GameRun.StartDriving())
 			{
 				// Only the emergency's site is shown, its patient dressed and its wrecks painted from the colour data.
 				game.Do("goto 0_1/PatientNorth", "wait 1");
@@ -120,7 +100,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job31TheHospitalTakesThePatientAndTheRewardCountsUpIntoTheFunds()
 		{
-			using (GameRun game = World())
+			using (GameRun game = GameRun.StartDriving())
 			{
 				PickUp(game, "0_1/PatientNorth");
 				game.Do("goto Hospital", "wait 2");
@@ -161,7 +141,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheRewardGrowsWithCategoryAndDistanceAndACreditBoosterDoublesIt()
 		{
-			using (GameRun game = World(null, g => g.Api("/iap/", "iapid", "com.jallerel.eas.b1")))
+			using (GameRun game = GameRun.StartDriving(null, g => g.Api("/iap/", "iapid", "com.jallerel.eas.b1")))
 			{
 				// The head-on collision (category 3), chosen as the GPS hands a choice on.
 				PatientObjectData patient = Data.GetPatientObjectDataNum(64);
@@ -200,7 +180,7 @@ namespace Game.Tests
 		[Fact]
 		public void LifeSupportIsExtendedByTheVehiclesEquipmentAndRunsOutOnTheClock()
 		{
-			using (GameRun game = World(null, g => { LocalPlayer.Instance().AddItem(40); LocalPlayer.Instance().AddItem(41); }))
+			using (GameRun game = GameRun.StartDriving(null, g => { LocalPlayer.Instance().AddItem(40); LocalPlayer.Instance().AddItem(41); }))
 			{
 				// With the defibrillator (+15 %) and the ventilator (+25 %) the ambulance's 110 % of 10 s becomes 150 %.
 				PickUp(game, "0_1/PatientNorth");
@@ -221,7 +201,7 @@ namespace Game.Tests
 		public void ADeliveredPatientIsNotOfferedAgainForADayKeptInTheSave()
 		{
 			string folder;
-			using (GameRun game = World())
+			using (GameRun game = GameRun.StartDriving())
 			{
 				PickUp(game, "0_1/PatientNorth");
 				Deliver(game);
@@ -238,7 +218,7 @@ namespace Game.Tests
 				Assert.Contains("--- Menu ---", game.Show());
 				folder = game.DataFolder;
 			}
-			using (GameRun game = World(folder))
+			using (GameRun game = GameRun.StartDriving(folder))
 			{
 				PatientObjectData patient = Data.GetPatientObjectDataNum(146);
 				Assert.False(patient.IsAvailable());

@@ -59,6 +59,38 @@ namespace Game.Tests
 			return Runner.Screen();
 		}
 
+		// The Welcome sheet of a new game (or of the save in `folder`), the first-run info box closed.
+		public static GameRun Menu(string folder = null)
+		{
+			var game = new GameRun(folder);
+			game.Runner.Start();
+			game.Do("wait 14", "tap MessageBox/OkBtn");
+			return game;
+		}
+
+		// From the menu, Start driving with the Controls sheet's toggles named in `controls` tapped, until the vehicle
+		// is in its cell; `inMenu` runs in the menu first.
+		public static GameRun StartDriving(string folder = null, Action<GameRun> inMenu = null, params string[] controls)
+		{
+			GameRun game = Menu(folder);
+			if (inMenu != null)
+			{
+				inMenu(game);
+			}
+			game.Do("tap StartBtn", "wait 2");
+			foreach (string c in controls)
+			{
+				game.Do("tap " + c);
+			}
+			game.Do("tap PlayBtn");
+			for (int i = 0; i < 900 && (IWPlayer.Instance == null || IWPlayer.Instance.Cell == null); i++)
+			{
+				game.Runner.Frame();
+			}
+			game.Do("wait 1.5");
+			return game;
+		}
+
 		// A request to the game's server, answered by its local API, with the player's profile id and the
 		// given key/value pairs; runs frames until the answer comes.
 		public APIResponse Api(string url, params object[] pairs)

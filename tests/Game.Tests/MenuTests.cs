@@ -11,15 +11,6 @@ namespace Game.Tests
 {
 	public class MenuTests
 	{
-		// The Welcome sheet of a new game (or of the save in `folder`), the first-run info box closed.
-		private static GameRun Menu(string folder = null)
-		{
-			var game = new GameRun(folder);
-			game.Runner.Start();
-			game.Do("wait 14", "tap MessageBox/OkBtn");
-			return game;
-		}
-
 		private static LocalPlayer Local
 		{
 			get { return LocalPlayer.Instance(); }
@@ -63,7 +54,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job04DeletingTheSavesAsksThenDeletesBothAndExits()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap OptionsBtn", "wait 2", "tap AdvancedBtn", "wait 3", "tap DeleteCloudBtn");
 				Assert.Contains("MessageBox/Text: Delete your local and cloud save game?", game.Show());
@@ -79,7 +70,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job05TheWelcomeSheetRegistersTheProfileAndShowsTheSession()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Assert.True(Local.ActiveProfile.Saved);
 				Assert.True(Local.Online);
@@ -95,7 +86,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job06SheetsChangeBehindTheOverlayAsTheCameraMoves()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Vector3 home = Camera.main.transform.position;
 				game.Do("tap GarageBtn");
@@ -113,7 +104,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job07TheGarageShowsTheVehicleAndTheWelcomeSheetItsFuel()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Assert.Contains("FuelBtn/FuelLevel: 100%", game.Show());
 				game.Do("tap GarageBtn", "wait 2");
@@ -128,7 +119,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job08ABoughtVehicleIsSelectedWithAFullTank()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Earn(25500);
 				game.Do("tap GarageBtn", "wait 2", "tap VehiclesBtn", "wait 3", "tap Item1");
@@ -147,7 +138,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job09TheCustomPaintTakesTheSlidersColourWhenBought()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap GarageBtn", "wait 2", "tap PaintsBtn", "wait 3", "tap Item0");
 				Assert.Contains("Grid/Item0/Label: Custom", game.Show());
@@ -165,7 +156,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job10BoughtWheelsAreFitted()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap GarageBtn", "wait 2", "tap WheelsBtn", "wait 3", "tap Item1", "tap BuyBtn", "wait 1");
 				Assert.Contains("Notification: You bought 'Alloy'", game.Show());
@@ -179,7 +170,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job11AnAccessoryOfACategoryIsPreviewedBoughtAndFitted()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap GarageBtn", "wait 2", "tap AccessoriesBtn", "wait 3", "tap BeaconsBtn", "wait 2", "tap Item0");
 				Assert.Contains("AccessoryPanel/Grid/Item0/Label: Beacons", game.Show());
@@ -198,7 +189,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job12UpgradesShowWhatTheyChangeAndABoughtOneCounts()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap GarageBtn", "wait 2", "tap UpgradesBtn", "wait 2");
 				Assert.Contains("LCD/Description: +48 HP @5500RPM, +8% fuel consumption", game.Show());
@@ -215,7 +206,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job13BoughtLifeSupportIsFittedInTheAmbulance()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap GarageBtn", "wait 2", "tap LifeSupportBtn", "wait 2");
 				Assert.Contains("LCD/Name: Defibrillator", game.Show());
@@ -232,7 +223,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job14ABoughtDepotUpgradeAppearsInTheDepot()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap DepotBtn", "wait 2");
 				Assert.Contains("DepotPanel/Price: $150", game.Show());
@@ -246,7 +237,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job15TheShopListsTheStoresProductsWithTheirPrices()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap ShopBtn", "wait 3");
 				Assert.Contains("Grid/Item5/Label: com.jallerel.eas.b30", game.Show());
@@ -262,7 +253,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job16AnAdAddsFunds()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap AddFundsBtn", "wait 1");
 				Assert.Contains("AddFundsUI/FreeFundsBtn/Label: Get Free $100!", game.Show());
@@ -277,7 +268,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job17AnAcceptedOfferPaysAfterTheAd()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("wait 10", "tap FundsOfferBtn", "wait 1");
 				Assert.Contains("OfferUI/Description: Watch video and get [FFFF00]$100[-] in game funds!", game.Show());
@@ -290,7 +281,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job18FuelIsBoughtWithMoneyOrForAnAd()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Data.GetVehicle(0).Fuel = 30f;
 				game.Do("tap FuelBtn", "wait 1", "slide FuelTank 1");
@@ -313,7 +304,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job19OptionsTakeEffectAtOnce()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap OptionsBtn", "wait 2", "slide Music 0.3");
 				Assert.Equal(0.3f, GameObject.Find("_GameManager_").GetComponent<AudioSource>().volume, 3);
@@ -332,7 +323,7 @@ namespace Game.Tests
 		public void Job20AdvancedOptionsCycleAndAreSaved()
 		{
 			string folder;
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap OptionsBtn", "wait 2", "tap AdvancedBtn", "wait 3");
 				Assert.Contains("AdvOptionsPanel/SensitivityLbl: 100", game.Show());
@@ -345,7 +336,7 @@ namespace Game.Tests
 				Assert.Equal(LightShadows.None, GameObject.Find("Sun").GetComponent<Light>().shadows);
 				folder = game.DataFolder;
 			}
-			using (GameRun game = Menu(folder))
+			using (GameRun game = GameRun.Menu(folder))
 			{
 				Assert.Equal(1.5f, Local.SSensitivity);
 				Assert.Equal(new[] { 1, 1, 2, 1 }, new[] { Local.DayNightType, Local.RainMode, Local.ShadowMode, Local.MirrorMode });
@@ -355,7 +346,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job21TheFirstGameAsksForTheControlsThenLoadsTheWorld()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap StartBtn", "wait 2");
 				Assert.Contains("ControlsPanel/SteeringLbl: Tilt", game.Show());
@@ -374,7 +365,7 @@ namespace Game.Tests
 		public void Job22TheRatePromptComesAfterFivePatientsAndIsAnsweredOnce()
 		{
 			string rate, later = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Assert.DoesNotContain("RateUI", game.Show());
 				APIManager.Instance.Jobs = 5;
@@ -386,19 +377,19 @@ namespace Game.Tests
 			{
 				File.Copy(f, Path.Combine(later, Path.GetFileName(f)));
 			}
-			using (GameRun game = Menu(rate))
+			using (GameRun game = GameRun.Menu(rate))
 			{
 				Assert.Contains("RateUI/Description: Like the game? Please rate us and get $500 in game funds!", game.Show());
 				Assert.Contains("OpenURL: market://details?id=com.jallerel.eas", Printed(game, "tap RateBtn", "wait 1"));
 				Assert.Contains("WelcomePanel/Funds: $1000", game.Show());
 				Assert.True(Local.Rated);
 			}
-			using (GameRun game = Menu(later))
+			using (GameRun game = GameRun.Menu(later))
 			{
 				game.Do("tap LaterBtn", "wait 1");
 				Assert.Contains("WelcomePanel/Funds: $500", game.Show());
 			}
-			using (GameRun game = Menu(later))
+			using (GameRun game = GameRun.Menu(later))
 			{
 				Assert.DoesNotContain("RateUI", game.Show());
 			}
@@ -407,7 +398,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job23TheStatsOfADriveAreSentOnReturnToTheMenu()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Stats drive = Local.ActiveProfile.AddStats();
 				drive.VehicleId = 0;
@@ -426,7 +417,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job24StartDrivingLoadsTheWorldAndExitQuits()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Local.Patients = 3;
 				game.Do("tap StartBtn", "wait 2");
@@ -434,7 +425,7 @@ namespace Game.Tests
 				game.Do("wait 10");
 				Assert.Contains("--- IW_World ---", game.Show());
 			}
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Assert.Contains("Application.Quit", Printed(game, "tap ExitBtn", "wait 2"));
 				Assert.True(game.Runner.Stopped);
@@ -444,7 +435,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job25LinksOpenThePageAndTheAchievements()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				Assert.Contains("OpenURL: http://fb.me/AmbulanceSim", Printed(game, "tap FacebookBtn"));
 				Assert.Contains("ShowAchievementsUI", Printed(game, "tap AchievementsBtn"));
@@ -454,7 +445,7 @@ namespace Game.Tests
 		[Fact]
 		public void BuyingIsRefusedForTooLittleMoney()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap GarageBtn", "wait 2", "tap VehiclesBtn", "wait 3", "tap Item1");
 				Assert.Contains("VehiclesPanel/Locked: $24500 needed", game.Show());
@@ -470,7 +461,7 @@ namespace Game.Tests
 		[Fact]
 		public void APartIsLockedUntilThePartItDependsOnIsOwned()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap GarageBtn", "wait 2", "tap UpgradesBtn", "wait 2", "tap Mod2");
 				Assert.Contains("UpgradesPanel/Locked: Requires 'Turbo'", game.Show());
@@ -489,22 +480,22 @@ namespace Game.Tests
 		public void OptionsAreSavedOnLeavingTheSheet()
 		{
 			string left, stayed;
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap OptionsBtn", "wait 2", "tap Sliders", "tap TrafficOff", "tap BackBtn", "wait 2");
 				left = game.DataFolder;
 			}
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap OptionsBtn", "wait 2", "tap Sliders", "tap TrafficOff");
 				stayed = game.DataFolder;
 			}
-			using (GameRun game = Menu(left))
+			using (GameRun game = GameRun.Menu(left))
 			{
 				Assert.Equal(3, (int)Local.InputMode);
 				Assert.False(Local.Traffic);
 			}
-			using (GameRun game = Menu(stayed))
+			using (GameRun game = GameRun.Menu(stayed))
 			{
 				Assert.Equal(InputMode.eTilt, Local.InputMode);
 				Assert.True(Local.Traffic);
@@ -514,7 +505,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnUnpaidPurchaseCreditsNothing()
 		{
-			using (GameRun game = Menu())
+			using (GameRun game = GameRun.Menu())
 			{
 				game.Do("tap AddFundsBtn", "wait 1", "tap com.jallerel.eas.100k", "wait 1", "tap ShopBtn", "wait 3", "tap Item1", "tap BuyBtn", "wait 1");
 				Assert.Contains("Notification: Please wait...", game.Show());

@@ -14,17 +14,7 @@ namespace Game.Tests
 		// vehicle is in its cell.
 		private static GameRun World()
 		{
-			var game = new GameRun();
-			game.Runner.Start();
-			game.Do("wait 14", "tap MessageBox/OkBtn");
-			LocalPlayer.Instance().Traffic = false;
-			game.Do("tap StartBtn", "wait 2", "tap PlayBtn");
-			for (int i = 0; i < 900 && (IWPlayer.Instance == null || IWPlayer.Instance.Cell == null); i++)
-			{
-				game.Runner.Frame();
-			}
-			game.Do("wait 1.5");
-			return game;
+			return GameRun.StartDriving(null, g => LocalPlayer.Instance().Traffic = false);
 		}
 
 		private static VehicleInputManager Vehicle

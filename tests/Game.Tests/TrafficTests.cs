@@ -16,15 +16,7 @@ namespace Game.Tests
 		// Start driving from the menu of a new game, then the vehicle goes to `place`.
 		private static GameRun World(string place)
 		{
-			var game = new GameRun();
-			game.Runner.Start();
-			game.Do("wait 14", "tap MessageBox/OkBtn", "tap StartBtn", "wait 2", "tap PlayBtn");
-			for (int i = 0; i < 900 && (IWPlayer.Instance == null || IWPlayer.Instance.Cell == null); i++)
-			{
-				game.Runner.Frame();
-			}
-			game.Do("wait 1.5", "goto " + place);
-			return game;
+			return GameRun.StartDriving().Do("goto " + place);
 		}
 
 		// Frames until `done` holds (true), or false after `seconds` of game time; it is asked every `every` seconds.

@@ -10,26 +10,6 @@ namespace Game.Tests
 {
 	public class WorldTests
 	{
-		// Start driving from the menu of a new game (or of the save in `folder`), until the vehicle is in its cell;
-		// `beforeStart` runs in the menu.
-		private static GameRun World(string folder = null, System.Action beforeStart = null)
-		{
-			var game = new GameRun(folder);
-			game.Runner.Start();
-			game.Do("wait 14", "tap MessageBox/OkBtn");
-			if (beforeStart != null)
-			{
-				beforeStart();
-			}
-			game.Do("tap StartBtn", "wait 2", "tap PlayBtn");
-			for (int i = 0; i < 900 && (IWPlayer.Instance == null || IWPlayer.Instance.Cell == null); i++)
-			{
-				game.Runner.Frame();
-			}
-			game.Do("wait 1.5");
-			return game;
-		}
-
 		private static string Cell
 		{
 			get { return IWPlayer.Instance.Cell.GetKey(); }
@@ -88,7 +68,7 @@ namespace Game.Tests
 		[Fact]
 		public void RoutesRunThroughTheRoadsOfTheGridOneKilometreACell()
 		{
-			using (World())
+			using (GameRun.StartDriving())
 			{
 				IWManager iw = IWManager.Instance;
 				Assert.Equal(2, Km(iw.FindRouteToCell(2, 2, IWDirection.IWWest, null, IWDestinationType.IWDestination1, false)));
@@ -105,7 +85,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job29TheGpsListsEmergenciesAndNavigatesToFuelAndHospital()
 		{
-			using (GameRun game = World())
+			using (GameRun game = GameRun.StartDriving())
 			{
 				game.Do("goto 0_1", "wait 2", "tap GPS", "wait 1");
 				Match listed = Regex.Match(game.Show(), @"SimpleGPS/Emergency0/Label: [^,]+, (\d+) km");
@@ -130,7 +110,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job36TheDepotShowsItsUpgradesAndItsButtonReturnsToTheMenu()
 		{
-			using (GameRun game = World(null, () => LocalPlayer.Instance().AddItem(50)))
+			using (GameRun game = GameRun.StartDriving(null, g => LocalPlayer.Instance().AddItem(50)))
 			{
 				Assert.True(Shown("0_2", "Depot/Interior/Coffee"));
 				Assert.False(Shown("0_2", "Depot/Interior/Workshop"));
@@ -148,7 +128,7 @@ namespace Game.Tests
 		public void Job37LeavingOrPausingSavesTheCellAndTheDriveReachesTheStats()
 		{
 			string folder;
-			using (GameRun game = World())
+			using (GameRun game = GameRun.StartDriving())
 			{
 				game.Do("goto 1_2", "wait 1", "press Accel on", "wait 3", "press Accel off", "wait 1");
 				EngineLoop.SendApplicationPause(true);
@@ -162,7 +142,7 @@ namespace Game.Tests
 				folder = game.DataFolder;
 			}
 			// The next drive starts in the saved cell, with a random emergency routed from there.
-			using (GameRun game = World(folder))
+			using (GameRun game = GameRun.StartDriving(folder))
 			{
 				Assert.Equal("1_2", Cell);
 				Assert.Matches(@"HUD/RouteDistance: \d+km", game.Show());
@@ -172,7 +152,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job39TheDayTurnsToNightStreetLightsComeOnAndRainBringsTheWipers()
 		{
-			using (GameRun game = World())
+			using (GameRun game = GameRun.StartDriving())
 			{
 				// Out of the depot, whose inside keeps the clock at noon.
 				game.Do("goto 0_1", "wait 2");
