@@ -1,5 +1,5 @@
 // Typed commands and the text screen: the host's side of input (NGUI clicks, presses, drags, sliders, keys, tilt)
-// and of the frame loop (30 frames a second of game time).
+// and of the frame loop (30 frames a second of game time), and the app going to the background and back.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -106,6 +106,10 @@ namespace Host
 					break;
 				case "goto":
 					Goto(p[1]);
+					break;
+				case "pause":
+					EngineLoop.SendApplicationPause(p[1] != "off");
+					Frame();
 					break;
 				case "show":
 					_out.Write(Screen());

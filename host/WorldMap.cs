@@ -14,17 +14,12 @@ namespace Host
 
 		public static IWCell[] Cells()
 		{
-			return new[] { Crossing(), Field(), Depot(), Hospital(), FuelStation(), CarWash(), TollGate("TollGate"), TollGate("Ferry") };
+			return new[] { Crossing(), Depot(), Hospital(), FuelStation(), CarWash(), TollGate("TollGate"), TollGate("Ferry") };
 		}
 
 		private static IWCell Crossing()
 		{
 			return Build.Prefab("Crossing", go => Road<IWCell>(go)).GetComponent<IWCell>();
-		}
-
-		private static IWCell Field()
-		{
-			return Build.Prefab("Field", go => Cell<IWCell>(go)).GetComponent<IWCell>();
 		}
 
 		// The depot: the ambulance station (an IWHospital on the east road, whose parking place is in the garage)

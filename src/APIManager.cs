@@ -364,7 +364,7 @@ public class APIManager : MonoBehaviour
 		else if (url.IndexOf("/ad/")>=0)
 		{
 			int usead = Booster ? _local.AdValue*2 : _local.AdValue;
-			Funds+=usead;
+			if (!SSTools.GetDictBool("consume",d)) Funds+=usead;
 			res.Add("funds",Funds);
 			res.Add("token","token");
 			return MiniJSONSS.Json.Serialize(res);

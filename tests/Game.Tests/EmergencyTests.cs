@@ -2,9 +2,11 @@
 // the rules they rest on: the reward from category and distance, the credit booster doubling it, the life support
 // extended by the vehicle's equipment and running out, a delivered patient's day of rest kept in the save.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using GooglePlayGames;
+using Host;
 using UnityEngine;
 using Xunit;
 
@@ -197,6 +199,36 @@ namespace Game.Tests
 			}
 		}
 
+		// Emergencies keep coming: delivery after delivery, each the next emergency from the reward screen, the GPS
+		// offers only patients not delivered in the run and out of sight (not in a built cell), and no delivery fails.
+		[Fact]
+		public void EmergenciesKeepComingDeliveryAfterDelivery()
+		{
+			using (GameRun game = GameRun.StartDriving())
+			{
+				var delivered = new List<PatientObjectData>();
+				PatientObjectData next = Data.GetPatientObjectDataNum(146);
+				for (int i = 0; i < 8; i++)
+				{
+					PickUp(game, next.Key + "/Patient" + WorldMap.Name((IWDirection)next.AccessFrom));
+					Deliver(game);
+					delivered.Add(next);
+					GameObject screen = Runner.Find("Reward/Emergency");
+					Assert.NotNull(screen);
+					next = (PatientObjectData)screen.GetComponent<Tag>().ObjectValue;
+					game.Do("tap Reward/Emergency", "wait 1", "tap GPS", "wait 1");
+					foreach (UIButton offered in Array.FindAll(GameMenuHelper.Instance.SimpleGPS.Emergencies, b => b.isEnabled))
+					{
+						PatientObjectData p = (PatientObjectData)offered.GetComponent<Tag>().ObjectValue;
+						Assert.DoesNotContain(p, delivered);
+						Assert.False(IWManager.Instance.IsCellVisible(p.Key), p.Key);
+					}
+					game.Do("tap SimpleGPS/CancelBtn", "wait 1");
+				}
+				Assert.DoesNotContain(next, delivered);
+			}
+		}
+
 		[Fact]
 		public void ADeliveredPatientIsNotOfferedAgainForADayKeptInTheSave()
 		{
@@ -206,11 +238,20 @@ namespace Game.Tests
 				PickUp(game, "0_1/PatientNorth");
 				Deliver(game);
 				game.Do("tap OkBtn", "wait 1");
-				// From the hospital the other simple emergency in reach (12) is always offered, never this one.
-				for (int i = 0; i < 5; i++)
+				// The simple emergencies east of column 1 taken for an hour: from the hospital one of the five others
+				// left in the two west columns is offered each time, never this one.
+				for (int nr = 1; nr < 146; nr++)
+				{
+					PatientObjectData other = Data.GetPatientObjectDataNum(nr);
+					if (other != null && other.Category == 1 && other.X > 1)
+					{
+						other.ResetTime = SSTools.Seconds() + 3600;
+					}
+				}
+				for (int i = 0; i < 8; i++)
 				{
 					game.Do("tap GPS", "wait 1");
-					Assert.Contains("Fall from a ladder", game.Show());
+					Assert.Matches("Emergency0/Label: (Fall from a ladder|Sunstroke|Fall from a bike|Dizzy spell|High fever), ", game.Show());
 					Assert.DoesNotContain("Cyclist down", game.Show());
 					game.Do("tap SimpleGPS/CancelBtn", "wait 1");
 				}

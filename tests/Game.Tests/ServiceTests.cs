@@ -115,6 +115,7 @@ namespace Game.Tests
 				game.Do("goto 3_0", "wait 1", "goto CarWash", "wait 1", "tap CarwashBtn", "wait 1", "tap AdBtn", "wait 2");
 				Assert.Equal(1f, Vehicle.Dirt);
 				Assert.Equal(400, LocalPlayer.Instance().Funds);
+				Assert.Equal(400, APIManager.Instance.Funds);
 			}
 		}
 
@@ -144,6 +145,7 @@ namespace Game.Tests
 				Assert.True(Open(Gate("TollGate")));
 				Assert.False(Record.Ticket);
 				Assert.Equal(440, LocalPlayer.Instance().Funds);
+				Assert.Equal(440, APIManager.Instance.Funds);
 			}
 		}
 
@@ -190,7 +192,7 @@ namespace Game.Tests
 		{
 			using (GameRun game = World())
 			{
-				game.Do("goto 1_2", "wait 1");
+				game.Do("goto 0_0", "wait 1");
 				Vehicle.FuelTank.currentFuel = 30f;
 				game.Do("tap ExitButton", "tap HelpButton", "wait 1");
 				Assert.Contains("Help/PayBtn/Label: Pay $100", game.Show());
@@ -202,7 +204,7 @@ namespace Game.Tests
 				Transform v = IWPlayer.Instance.Transf;
 				Assert.Contains(IWPlayer.Instance.Cell.Entries, e => (Flat(e.waypoint.Transf.position) - Flat(v.position)).magnitude < 0.1f && e.waypoint.Transf.rotation == v.rotation);
 
-				game.Do("goto 1_2", "wait 1");
+				game.Do("goto 0_0", "wait 1");
 				Vehicle.FuelTank.currentFuel = 0f;
 				Vector3 stopped = v.position;
 				game.Do("wait 1");

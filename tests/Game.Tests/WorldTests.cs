@@ -74,8 +74,8 @@ namespace Game.Tests
 				Assert.Equal(2, Km(iw.FindRouteToCell(2, 2, IWDirection.IWWest, null, IWDestinationType.IWDestination1, false)));
 				// Entered from the east, the way goes round by the hospital.
 				Assert.Equal(6, Km(iw.FindRouteToCell(2, 2, IWDirection.IWEast, null, IWDestinationType.IWDestination1, false)));
-				// The field has no road in.
-				Assert.Null(iw.FindRouteToCell(0, 0, IWDirection.IWNorth | IWDirection.IWEast, null, IWDestinationType.IWDestination1, false).path);
+				// The depot has no road north: 0_3 is not entered from the south.
+				Assert.Null(iw.FindRouteToCell(0, 3, IWDirection.IWSouth, null, IWDestinationType.IWDestination1, false).path);
 				IWManager.IWRouteData[] fuel = iw.FindDestinationRoute(IWPlayer.Instance.Cell, null, IWDestinationType.IWDestination4, 1, null, null);
 				Assert.Equal(2, Km(fuel[0]));
 				Assert.Equal("FuelStation", fuel[0].destination.Asset.name);
@@ -131,7 +131,7 @@ namespace Game.Tests
 			using (GameRun game = GameRun.StartDriving())
 			{
 				game.Do("goto 1_2", "wait 1", "press Accel on", "wait 3", "press Accel off", "wait 1");
-				EngineLoop.SendApplicationPause(true);
+				game.Do("pause on");
 				Assert.Contains("HUD/QuitConfirm/Text: Leave the emergency service?", game.Show());
 				Assert.StartsWith("1_2", GameObject.Find("_GameData_").GetComponent<GameDataProperties>().GetVehicle(0).SpawnCell);
 				game.Do("tap QuitYes", "wait 5");
