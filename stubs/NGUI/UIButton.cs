@@ -1,5 +1,5 @@
 // Stand-in for NGUI: UIButton. The "OnClick" message runs `onClick` with
-// `UIButton.current` set, when the button is enabled; colours and sprite go to its widget.
+// `UIButton.current` set, when the button is enabled; colours (grey when disabled) and sprite go to its widget.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +8,6 @@ public class UIButton : MonoBehaviour
 	public static UIButton current;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-	public Color disabledColor = Color.grey;
 
 	[SerializeField] bool _isEnabled = true;
 	bool _init;
@@ -64,7 +63,7 @@ public class UIButton : MonoBehaviour
 		Init();
 		UIWidget w = GetComponent<UIWidget>();
 		if (w != null)
-			w.color = isEnabled ? _defaultColor : disabledColor;
+			w.color = isEnabled ? _defaultColor : Color.grey;
 	}
 
 	// The widget's colour and sprite as the scene set them are the button's normal state.

@@ -1,6 +1,6 @@
 // Stand-in for NGUI: UICamera, with this game's patch (`helperLastHit`, the world
-// point of the touch, read by the steering wheel). Touches come from the host: Tap, Press and Drag set up
-// the touch and send NGUI's messages to the object.
+// point of the touch, read by the steering wheel). Touches come from the host: Tap, Press and Drag move
+// that point and send NGUI's messages to the object.
 using UnityEngine;
 
 public struct UIHelperHit
@@ -10,16 +10,6 @@ public struct UIHelperHit
 
 public class UICamera : MonoBehaviour
 {
-	public class MouseOrTouch
-	{
-		public Vector2 pos;
-		public Vector2 delta;
-		public GameObject current;
-		public GameObject pressed;
-		public GameObject dragged;
-	}
-
-	public static MouseOrTouch currentTouch;
 	public static UIHelperHit helperLastHit;
 	public static bool isDragging;
 
@@ -35,55 +25,36 @@ public class UICamera : MonoBehaviour
 
 	public static void Tap(GameObject go)
 	{
-		Touch(go).delta = Vector2.zero;
 		Notify(go, "OnClick", null);
 	}
 
 	// A press lands on the top edge of the object's widget (its centre when there is no widget).
 	public static void Press(GameObject go, bool pressed)
 	{
-		MouseOrTouch touch = Touch(go);
-		touch.delta = Vector2.zero;
 		if (pressed)
 		{
 			UIWidget w = go.GetComponent<UIWidget>();
-			helperLastHit.point = w != null ? w.worldCenter + Vector3.up * (w.height * 0.5f * go.transform.lossyScale.y) : go.transform.position;
-			touch.pressed = go;
+			helperLastHit.point = w != null ? w.worldCenter + Vector3.up * (w.height * 0.5f) : go.transform.position;
 			Notify(go, "OnPress", true);
 			return;
 		}
 		if (isDragging)
 		{
 			isDragging = false;
-			touch.dragged = null;
 			Notify(go, "OnDragEnd", null);
 		}
-		touch.pressed = null;
 		Notify(go, "OnPress", false);
 	}
 
-	// Moves the touch by delta screen units (the object's world scale turns them into world units).
+	// Moves the touch by delta screen units (one world unit each).
 	public static void Drag(GameObject go, Vector2 delta)
 	{
-		MouseOrTouch touch = Touch(go);
-		touch.delta = delta;
-		touch.pos += delta;
-		Vector3 scale = go.transform.lossyScale;
-		helperLastHit.point += new Vector3(delta.x * scale.x, delta.y * scale.y, 0f);
+		helperLastHit.point += new Vector3(delta.x, delta.y, 0f);
 		if (!isDragging)
 		{
 			isDragging = true;
-			touch.dragged = go;
 			Notify(go, "OnDragStart", null);
 		}
 		Notify(go, "OnDrag", delta);
-	}
-
-	static MouseOrTouch Touch(GameObject go)
-	{
-		if (currentTouch == null)
-			currentTouch = new MouseOrTouch();
-		currentTouch.current = go;
-		return currentTouch;
 	}
 }

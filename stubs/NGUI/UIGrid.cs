@@ -1,15 +1,12 @@
-// Stand-in for NGUI: UIGrid (lays out its children in cells), UICenterOnChild (remembers the centred child,
-// the nearest one, the first, when asked for none, and reports at once through onFinished), UICenterOnClick
-// (the "OnClick" message of a list item centres it) and SpringPanel's OnFinished delegate type.
+// Stand-in for NGUI: UIGrid (lists its children; Reposition lays nothing out, as nothing reads the layout),
+// UICenterOnChild (remembers the centred child, the nearest one, the first, when asked for none, and reports at once
+// through onFinished), UICenterOnClick (the "OnClick" message of a list item centres it) and SpringPanel's
+// OnFinished delegate type.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	public int maxPerLine;
-
 	public List<Transform> GetChildList()
 	{
 		List<Transform> list = new List<Transform>();
@@ -20,19 +17,6 @@ public class UIGrid : MonoBehaviour
 
 	public void Reposition()
 	{
-		int x = 0;
-		int y = 0;
-		foreach (Transform t in GetChildList())
-		{
-			if (!t.gameObject.activeSelf)
-				continue;
-			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, t.localPosition.z);
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
-		}
 	}
 }
 

@@ -1,7 +1,7 @@
 // Stand-in for NGUI: UITweener and the tweens the game uses (TweenAlpha,
 // TweenColor, TweenPosition, TweenRotation, TweenScale, TweenVolume). An enabled tween moves its factor
-// by deltaTime / duration each frame (unscaled time when ignoreTimeScale, the default), after `delay`,
-// applies the value to its target, and at the end of a Once run turns itself off and runs onFinished.
+// by unscaled deltaTime / duration each frame, applies the value to its target, and at the end of a Once
+// run turns itself off and runs onFinished.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,20 +10,15 @@ public abstract class UITweener : MonoBehaviour
 	public enum Style
 	{
 		Once,
-		Loop,
 		PingPong,
 	}
 
 	public Style style = Style.Once;
-	public float delay;
 	public float duration = 1f;
-	public bool ignoreTimeScale = true;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	float _factor;
 	float _direction = 1f;
-	float _delayLeft;
-	bool _started;
 
 	public float tweenFactor
 	{
@@ -39,16 +34,12 @@ public abstract class UITweener : MonoBehaviour
 	{
 		_direction = forward ? 1f : -1f;
 		if (!enabled)
-		{
 			enabled = true;
-			_started = false;
-		}
 		Sample(_factor, false);
 	}
 
 	public void ResetToBeginning()
 	{
-		_started = false;
 		_factor = _direction < 0f ? 1f : 0f;
 		Sample(_factor, false);
 	}
@@ -65,26 +56,8 @@ public abstract class UITweener : MonoBehaviour
 
 	protected void Update()
 	{
-		float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		if (!_started)
-		{
-			_started = true;
-			_delayLeft = delay;
-		}
-		if (_delayLeft > 0f)
-		{
-			_delayLeft -= dt;
-			if (_delayLeft > 0f)
-				return;
-			dt = -_delayLeft;
-			_delayLeft = 0f;
-		}
-		_factor += duration > 0f ? _direction * dt / duration : _direction;
-		if (style == Style.Loop)
-		{
-			_factor -= Mathf.Floor(_factor);
-		}
-		else if (style == Style.PingPong)
+		_factor += duration > 0f ? _direction * Time.unscaledDeltaTime / duration : _direction;
+		if (style == Style.PingPong)
 		{
 			if (_factor > 1f)
 			{
@@ -207,11 +180,8 @@ public class TweenScale : UITweener
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
 
-	public Vector3 value
-	{
-		get => transform.localScale;
-		set => transform.localScale = value;
-	}
+	// Nothing reads a scale, so the tween keeps its value to itself.
+	public Vector3 value { get; set; } = Vector3.one;
 
 	public void SetStartToCurrentValue() => from = value;
 

@@ -112,7 +112,7 @@ namespace UnityEngine
 			go.tag = src.tag;
 			go.layer = src.layer;
 			go.hideFlags = src.hideFlags;
-			go.transform.SetLocal(src.transform.localPosition, src.transform.localRotation, src.transform.localScale);
+			go.transform.SetLocal(src.transform.localPosition, src.transform.localRotation);
 			map[src] = go;
 			map[src.transform] = go.transform;
 			foreach (Component c in src._components)

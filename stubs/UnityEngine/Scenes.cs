@@ -10,7 +10,6 @@ namespace UnityEngine
 
 		public float progress { get; internal set; }
 		public bool isDone { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 }
 
@@ -73,7 +72,7 @@ namespace UnityEngine.SceneManagement
 				{
 					op.progress = Mathf.Min(0.9f, op.progress + 0.3f);
 				}
-				else if (op.allowSceneActivation)
+				else
 				{
 					_loading.Remove(op);
 					Load(op.SceneName);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity engine core): Transform (hierarchy, local and world placement), Space
+// Stand-in for UnityEngine (Unity engine core): Transform (hierarchy, local and world placement, scale always one), Space
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,22 +15,19 @@ namespace UnityEngine
 		internal readonly List<Transform> _children = new List<Transform>();
 		Vector3 _localPosition;
 		Quaternion _localRotation = Quaternion.identity;
-		Vector3 _localScale = Vector3.one;
 
 		internal Transform()
 		{
 		}
 
-		internal void SetLocal(Vector3 position, Quaternion rotation, Vector3 scale)
+		internal void SetLocal(Vector3 position, Quaternion rotation)
 		{
 			_localPosition = position;
 			_localRotation = rotation;
-			_localScale = scale;
 		}
 
 		public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
 		public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
-		public Vector3 localScale { get => _localScale; set => _localScale = value; }
 		public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
 
 		public Vector3 position
@@ -46,24 +43,21 @@ namespace UnityEngine
 		}
 
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
+			Vector3 local = _localPosition + _localRotation * p;
 			return _parent == null ? local : _parent.TransformPoint(local);
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 local = _parent == null ? p : _parent.InverseTransformPoint(p);
-			Vector3 v = Quaternion.Inverse(_localRotation) * (local - _localPosition);
-			return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
+			return Quaternion.Inverse(_localRotation) * (local - _localPosition);
 		}
 
-		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
 		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
@@ -95,7 +89,7 @@ namespace UnityEngine
 			GameObject go = gameObject;
 			bool wasActive = go.activeInHierarchy;
 			bool wasKept = root.gameObject._dontDestroy;
-			Vector3 pos = position, scale = lossyScale;
+			Vector3 pos = position;
 			Quaternion rot = rotation;
 			_parent?._children.Remove(this);
 			_parent = p;
@@ -105,8 +99,6 @@ namespace UnityEngine
 			{
 				position = pos;
 				rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			}
 			Engine.HierarchyChanged(go, wasActive);
 		}

@@ -245,7 +245,7 @@ namespace Game.Tests
 				Assert.Contains("ShopPanel/Description: com.jallerel.eas.30k", game.Show());
 				Assert.Contains("ShopPanel/Price: $0.99", game.Show());
 				Assert.NotNull(GameObject.Find("ShopItems/com.jallerel.eas.30k"));
-				game.Do("tap RestoreBtn", "tap BackBtn", "wait 3");
+				game.Do("tap BackBtn", "wait 3");
 				Assert.Contains("WelcomePanel/Version", game.Show());
 			}
 		}

@@ -150,7 +150,8 @@ namespace Game.Tests
 		}
 
 		// The toll is the gate's share of the ad value, rounded to whole dollars (halves to even) on the label and in
-		// the charge alike. A free gate, and any traffic car, opens the barrier at once; the car closes it on leaving.
+		// the charge alike. A free gate, and a SimpleTraffic car (the host's second kind), opens the barrier at once;
+		// the car closes it on leaving.
 		[Fact]
 		public void TheTollIsTheRoundedShareOfTheAdValueAndFreeGatesAndTrafficOpenAtOnce()
 		{
@@ -166,10 +167,7 @@ namespace Game.Tests
 
 				game.Do("goto 3_0", "wait 1.5");
 				IWTollGate ferry = Gate("Ferry");
-				GameObject car = new GameObject("Car");
-				car.AddComponent<Rigidbody>();
-				car.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
-				car.AddComponent<SimpleTraffic>();
+				GameObject car = Object.Instantiate(WorldTraffic.Cars()[1]);
 				car.transform.position = ferry.transform.position + Vector3.up;
 				game.Do("wait 2");
 				Assert.True(Open(ferry));
