@@ -112,17 +112,19 @@ namespace Game.Tests
 			}
 		}
 
-		// The player stands off the road in the south-east corner of crossing 0_1: the cars that drive straight for
-		// a stop line keep to their lane, and pull over to the right while the beacons are on.
+		// The player stands off the road in the south-east corner of crossing 0_1, where alone new cars start: the cars
+		// that drive straight for a stop line keep to their lane, and pull over to the right while the beacons are on.
 		[Fact]
 		public void CarsNearTheBeaconsPullOverToTheRight()
 		{
 			using (GameRun game = World("0_1"))
 			{
 				Transform vehicle = IWPlayer.Instance.Transf;
-				vehicle.position = IWManager.Instance.Cells["0_1"].cell.transform.TransformPoint(new Vector3(12f, 0.5f, -14f));
+				Transform cell = IWManager.Instance.Cells["0_1"].cell.transform;
+				vehicle.position = cell.TransformPoint(new Vector3(12f, 0.5f, -14f));
 				IWGameManager gm = (IWGameManager)GameManager.Instance();
 				TrafficSystem ts = TrafficSystem.Instance();
+				ts.SetCustomSafeCheck(wp => ((TrafficWaypoint)wp).transform.parent == cell);
 				foreach (GameObject kind in WorldTraffic.Cars())
 				{
 					ts.Prefabs = new[] { kind };
