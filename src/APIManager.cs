@@ -216,9 +216,9 @@ public class APIManager : MonoBehaviour
                     Funds -= vp.Price;
                     FundsSpent += vp.Price;
                     AchievementManager.Instance.Report("funds_spent", FundsSpent);
-                    AchievementManager.Instance.Report("vehicle_count", _vehicles.Count);
                     vp.Owned = true;
                     AddLocalVehicle(itemid);
+                    AchievementManager.Instance.Report("vehicle_count", _vehicles.Count);
                 }
                 else
                 {

@@ -64,10 +64,11 @@ public class AchievementManager
 		if (_as.ContainsKey(key)) {
 			BetterList<Achievement>		l = _as [key];
 			for (int i = 0; i < l.Count; i++) {
+				bool unlocked = l[i].Unlocked;
 				l[i].Report(key, args);
 				if (_unlockCallback != null)
 				{
-					if (l[i].Unlocked)
+					if (!unlocked && l[i].Unlocked)
 						_unlockCallback(l[i]);
 				}
 			}

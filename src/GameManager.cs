@@ -114,7 +114,7 @@ public class GameManager : MonoBehaviour
 
     protected virtual void Update()
     {
-        if (!_autoLowQuality && _local.GameQuality == Quality.eLow)
+        if (!_autoLowQuality && _local.GameQuality != Quality.eLow)
         {
             if (PerfStats.FPS > 0.0f && PerfStats.FPS < 20.0f)
             {

@@ -1640,6 +1640,8 @@ public class IWGameManager : CarGameManager
                     booster, nbooster, next,
                     OnRewardOk, OnRewardBonus);
             }, null);
+        } else {
+            HandleResponseError(r);
         }
     }
 
@@ -2086,8 +2088,8 @@ public class IWGameManager : CarGameManager
                     _local.Save(GameData);
                 }
             }
-            _local.Ads.OnPause(pauseStatus);
         }
+        _local.Ads.OnPause(pauseStatus);
     }
     #endregion
 

@@ -304,6 +304,7 @@ public class LocalPlayer
 		data.Add("Gearbox", (int)Gearbox);
 		data.Add("Rated", Rated ? 1 : 0);
 		data.Add("DriveCam", DriveCam);
+		data.Add("Spawn", Spawn);
 		data.Add("Traffic", Traffic ? 1:0);
 		data.Add("DeviceID", DeviceID);
 		// This value is what Load compares against the cloud copy to pick the longer-played save.

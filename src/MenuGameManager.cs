@@ -440,12 +440,12 @@ public class MenuGameManager : MonoBehaviour
                     sheet.UpdateFunds();
             }
             _local.Save(_data);
-
-            _currentOffer.gameObject.SetActive(false);
-            _currentOffer = null;
-
-            _offerTimer = vp_Timer.In(UnityEngine.Random.Range(50f, 120f), OnOfferTimer, 1);
         }
+
+        _currentOffer.gameObject.SetActive(false);
+        _currentOffer = null;
+
+        _offerTimer = vp_Timer.In(UnityEngine.Random.Range(50f, 120f), OnOfferTimer, 1);
     }
     private void OnOfferCancel()
     {
@@ -457,6 +457,7 @@ public class MenuGameManager : MonoBehaviour
         {
             _offerTimer = vp_Timer.In(UnityEngine.Random.Range(20f, 40f), OnOfferTimer, 1);
             _currentOffer.gameObject.SetActive(false);
+            _currentOffer = null;
             return;
         }
 

@@ -29,16 +29,16 @@ public class Stats
 	// Get data for local save.
 	public IDictionary StatDict
 	{
-		// Builds a separate copy with every integer entry divided by 31, leaving floats and
-		// strings unchanged.
+		// Builds a separate copy with every integer entry but fuel divided by 31, leaving fuel,
+		// floats and strings unchanged.
 		get {
 			Dictionary<string, System.Object> data = new Dictionary<string, System.Object>();
 			foreach(string key in _dict.Keys)
 			{
 				object o = _dict[key];
-				// Long values come from JSON parsing and int values from the setters; both are
-				// divided, so a stored 3720 becomes 120.
-				if(o.GetType() == typeof(Int64))
+				// Long values come from JSON parsing (fuel too, when whole) and int values from the
+				// setters; both are divided, so a stored 3720 becomes 120.
+				if(o.GetType() == typeof(Int64) && key != "fuel")
 				{
 					data.Add(key, ((int)(Int64)o)/31);
 				}

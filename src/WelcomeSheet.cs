@@ -240,7 +240,7 @@ public class WelcomeSheet : SSMenuSheet
 			dict.Add ("ss", LocalPlayer.GetSaveSerial(save, _local.ActiveProfile.SaveKey, _api.Offset));
 			dict.Add ("id", _local.ActiveProfile.ID);
 			
-			_api.SendRequest("/putsave/", dict, null);
+			_api.SendRequest("/putsave/", dict, (APIResponse r) => { if(!r.IsResponseSuccess()) _local.ServerSaved = false; });
 		}
 
 		if(_local.Patients == 0) 

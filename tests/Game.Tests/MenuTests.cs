@@ -276,6 +276,19 @@ namespace Game.Tests
 				Assert.Contains("WelcomePanel/Funds: $600", game.Show());
 				Assert.DoesNotContain("FundsOfferBtn", game.Show());
 			}
+			// An offer left alone goes away, and a later one comes.
+			using (GameRun game = GameRun.Menu())
+			{
+				int seconds = 0;
+				foreach (bool shown in new[] { true, false, true })
+				{
+					for (; seconds < 200 && game.Show().Contains("OfferBtn") != shown; seconds++)
+					{
+						game.Do("wait 1");
+					}
+				}
+				Assert.Contains("OfferBtn", game.Show());
+			}
 		}
 
 		[Fact]
@@ -398,6 +411,7 @@ namespace Game.Tests
 		[Fact]
 		public void Job23TheStatsOfADriveAreSentOnReturnToTheMenu()
 		{
+			string folder;
 			using (GameRun game = GameRun.Menu())
 			{
 				Stats drive = Local.ActiveProfile.AddStats();
@@ -411,6 +425,21 @@ namespace Game.Tests
 				LocalVehicle record = (LocalVehicle)APIManager.Instance.Vehicles[0];
 				Assert.Equal(4200, record._distance);
 				Assert.Equal(1.5f, record._fuel);
+				// Stats kept in the save over a restart: whole litres are sent as they are.
+				drive = Local.ActiveProfile.AddStats();
+				drive.VehicleId = 0;
+				drive.Fuel = 2f;
+				Local.Save(Data);
+				folder = game.DataFolder;
+			}
+			using (GameRun game = new GameRun(folder))
+			{
+				game.Runner.Start();
+				game.Do("wait 14");
+				SceneManager.LoadScene("Menu");
+				game.Do("wait 3");
+				Assert.Null(Local.ActiveProfile.GetNextStats());
+				Assert.Equal(3.5f, ((LocalVehicle)APIManager.Instance.Vehicles[0])._fuel);
 			}
 		}
 

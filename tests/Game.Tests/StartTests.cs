@@ -39,6 +39,7 @@ namespace Game.Tests
 				GameDataProperties data = GameObject.Find("_GameData_").GetComponent<GameDataProperties>();
 				local.MusicVolume = 0.25f;
 				local.Traffic = false;
+				local.Spawn = "1_2 IWNorth";
 				APIManager.Instance.Funds = funds + 2000 + 25000;
 				Assert.True(game.Api("/buyitem/", "itemid", 10).IsResponseSuccess());
 				Assert.True(game.Api("/buyvehicle/", "itemid", 1).IsResponseSuccess());
@@ -64,6 +65,7 @@ namespace Game.Tests
 				Assert.DoesNotContain("We use device identifiers", game.Show());
 				Assert.Equal(0.25f, local.MusicVolume);
 				Assert.False(local.Traffic);
+				Assert.Equal("1_2 IWNorth", local.Spawn);
 				Assert.True(local.IsItem(10));
 				Assert.True(data.GetVehicle(1).Owned);
 				Assert.Equal(42f, data.GetVehicle(0).Fuel);
@@ -126,6 +128,12 @@ namespace Game.Tests
 				Assert.Equal(3, PlayGamesPlatform.Instance.GetAchievement("ACHIEVEMENT_ID_BEGINNER").CurrentSteps);
 				Assert.True(PlayGamesPlatform.Instance.GetAchievement("ACHIEVEMENT_ID_SPEED").IsUnlocked);
 				Assert.Equal(170L, AchievementManager.Instance.Serialize()["speed"]);
+				// An achievement calls back when it unlocks, not again on each later report.
+				int unlocks = 0;
+				AchievementManager.Instance.UnlockCallback = a => unlocks++;
+				AchievementManager.Instance.Report("distance", 100);
+				AchievementManager.Instance.Report("distance", 120);
+				Assert.Equal(1, unlocks);
 			}
 		}
 	}

@@ -65,6 +65,21 @@ namespace Game.Tests
 			}
 		}
 
+		// Under 20 frames a second for over three seconds, the world drops to low quality and its traffic.
+		[Fact]
+		public void SlowFramesSwitchTheWorldToLowQuality()
+		{
+			using (GameRun.StartDriving())
+			{
+				for (int i = 0; i < 50; i++)
+				{
+					EngineLoop.Frame(0.1f);
+				}
+				Assert.Equal(Quality.eLow, LocalPlayer.Instance().GameQuality);
+				Assert.True(TrafficSystem.Instance() == null);
+			}
+		}
+
 		[Fact]
 		public void RoutesRunThroughTheRoadsOfTheGridOneKilometreACell()
 		{
