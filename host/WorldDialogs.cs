@@ -97,7 +97,9 @@ namespace Host
 		{
 			UIButton b = Build.Button(name, parent, target, method);
 			b.gameObject.AddComponent<Tag>();
-			b.gameObject.AddComponent<WidgetHelper>().Widgets = new UIWidget[] { Build.Label("Label", b), Build.Add<UISprite>("Dot", b) };
+			UISprite dot = Build.Add<UISprite>("Dot", b);
+			dot.spriteName = "Dot";
+			b.gameObject.AddComponent<WidgetHelper>().Widgets = new UIWidget[] { Build.Label("Label", b), dot };
 			return b;
 		}
 

@@ -41,17 +41,23 @@ public class ProgressScroller : MonoBehaviour
     public void PlayProgress( Callback completed =null)
     {
         Init();
+        if ( _timer )
+            _timer.Cancel();
         _onCompleted = completed;
         int inc = ValueEnd - ValueBegin;
         int tosteps = Mathf.RoundToInt( Duration / StepDuration );
         _tws.duration = StepDuration;
-        _step = Mathf.Clamp( Mathf.CeilToInt( inc/ (float)tosteps ), 1, int.MaxValue );
+        _step = Mathf.Clamp( Mathf.CeilToInt( Mathf.Abs( inc )/ (float)tosteps ), 1, int.MaxValue );
         if ( inc < 0 )
             _step = -_step;
         _current = ValueBegin;
         int count = Mathf.CeilToInt( inc / ( float )( _step ) );
         if ( count == 0 )
-            ActiveValue.text = ( ShowSign ? (_current >= 0 ? "+" : "-") : string.Empty )+ _current.ToString();
+        {
+            ActiveValue.text = ( ShowSign ? (_current >= 0 ? "+" : string.Empty) : string.Empty )+ _current.ToString();
+            if ( _onCompleted != null )
+                _onCompleted();
+        }
         else
             _timer = vp_Timer.In( StepDuration, OnStepCompleted, count, StepDuration );
     }
@@ -59,9 +65,9 @@ public class ProgressScroller : MonoBehaviour
     void OnStepCompleted()
     {
         _current += _step;
-        if ( _current > ValueEnd )
+        if ( _step > 0 ? _current > ValueEnd : _current < ValueEnd )
             _current = ValueEnd;
-        ActiveValue.text = ( ShowSign ? ( _current >= 0 ? "+" : "-" ) : string.Empty ) + _current.ToString();
+        ActiveValue.text = ( ShowSign ? ( _current >= 0 ? "+" : string.Empty ) : string.Empty ) + _current.ToString();
         UpdateProgress();
 
         _tws.ResetToBeginning();
@@ -71,8 +77,9 @@ public class ProgressScroller : MonoBehaviour
         {
             if ( _onCompleted != null )
             {
-                _onCompleted();
+                Callback completed = _onCompleted;
                 _onCompleted = null;
+                completed();
             }
         }
     }
@@ -84,7 +91,7 @@ public class ProgressScroller : MonoBehaviour
         ValueEnd = 0;
         ActiveValue.text = string.Empty;
         _tws.ResetToBeginning();
-        if ( Progress)
+        if ( Progress && ProgressEnd != 0 )
             Progress.value = Mathf.Clamp01(( float )( ProgressBegin + _current ) / ( float )ProgressEnd);
     }
 

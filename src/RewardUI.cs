@@ -20,6 +20,7 @@ public class RewardUI : MonoBehaviour
     bool _animDone;
     int _baseReward = 0;
     int _admoney = 0;
+    string _emergencySprite;
 
     Callback _onAdCallback;
     CallbackArg _onOkCallback;
@@ -82,7 +83,7 @@ public class RewardUI : MonoBehaviour
         Bonus.PlayProgress();
 
         foreach ( GameObject go in ActiveBooster )
-            go.SetActive( activebooster > 0 && nbooster==0 );
+            go.SetActive( activebooster > SSTools.Seconds() && nbooster==0 );
         int time = SSTools.Seconds();
         BoosterReward.gameObject.SetActive( nbooster > 0  ||  activebooster > time );
         if ( nbooster > 0 )
@@ -97,6 +98,8 @@ public class RewardUI : MonoBehaviour
             WidgetHelper helper = Emergency.GetComponent<WidgetHelper>();
             UILabel lbl = helper.Widgets[0] as UILabel;
             UISprite spr = helper.Widgets[1] as UISprite;
+            if ( _emergencySprite != null )
+                spr.spriteName = _emergencySprite;
             lbl.text = pod.Name + ", " + pod.LastGPSDistance + " km";
             if ( pod.Category == 1 )
             {
@@ -126,6 +129,8 @@ public class RewardUI : MonoBehaviour
             UILabel lbl = helper.Widgets[0] as UILabel;
             UISprite spr = helper.Widgets[1] as UISprite;
             lbl.text = string.Empty;
+            if ( _emergencySprite == null )
+                _emergencySprite = spr.spriteName;
             spr.spriteName = "Empty";
         }
 
@@ -170,6 +175,7 @@ public class RewardUI : MonoBehaviour
             _animDone = false;
             Reward.PlayProgress( OnRewardCompleted );
         }
-        _animDone = true;
+        else
+            _animDone = true;
     }
 }

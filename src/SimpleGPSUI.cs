@@ -7,6 +7,7 @@ public class SimpleGPSUI : MonoBehaviour
 	protected IWGameManager _ggm;
 	protected bool _done;
 	protected vp_Timer _timer;
+	protected string _emergencySprite;
 
 	protected IWGameManager GGM
 	{
@@ -80,6 +81,8 @@ public class SimpleGPSUI : MonoBehaviour
 				WidgetHelper wh = Emergencies[i].GetComponent<WidgetHelper>();
 				UILabel label = wh.Widgets[0] as UILabel;
 				UISprite spr = wh.Widgets[1] as UISprite;
+				if (_emergencySprite != null)
+					spr.spriteName = _emergencySprite;
 				label.text = p.Name + ", " + p.LastGPSDistance + " km";
 				if (p.Category == 1)
 				{
@@ -109,6 +112,8 @@ public class SimpleGPSUI : MonoBehaviour
 				UILabel label = wh.Widgets[0] as UILabel;
 				UISprite spr = wh.Widgets[1] as UISprite;
 				label.text = string.Empty;
+				if (_emergencySprite == null)
+					_emergencySprite = spr.spriteName;
 				spr.spriteName = "Empty";
 			}
 		}

@@ -199,6 +199,48 @@ namespace Game.Tests
 			}
 		}
 
+		// The reward screen's counters reach their ends in their time, down as well as up, and an ad's bonus counts up
+		// after a reward of nothing too.
+		[Fact]
+		public void TheRewardCountersReachTheirEndsAndAnAdBonusFollowsAZeroReward()
+		{
+			using (GameRun game = GameRun.StartDriving())
+			{
+				RewardUI reward = GameMenuHelper.Instance.Reward;
+				reward.Show(100, true, 0, -40, 0, 0, 0, null, null, null);
+				game.Do("wait 3");
+				Assert.Contains("Reward/Unlocks: -40", game.Show());
+				reward.UpdateAdStatus(true, 100, true);
+				game.Do("wait 3");
+				Assert.Contains("Reward/Reward: 100", game.Show());
+			}
+		}
+
+		// An emergency slot of the GPS or the reward screen left empty shows the emergency's dot again once filled.
+		[Fact]
+		public void AnEmptiedEmergencySlotShowsItsDotAgainWhenFilled()
+		{
+			using (GameRun game = GameRun.StartDriving())
+			{
+				SimpleGPSUI gps = GameMenuHelper.Instance.SimpleGPS;
+				gps.Show(new[] { Data.GetPatientObjectDataNum(146) }, 0);
+				game.Do("wait 1", "tap SimpleGPS/CancelBtn", "wait 1", "tap GPS", "wait 1");
+				Assert.All(Array.FindAll(gps.Emergencies, b => b.isEnabled), b => Assert.Equal("Dot", Dot(b)));
+				Assert.Equal(4, Array.FindAll(gps.Emergencies, b => b.isEnabled).Length);
+
+				RewardUI reward = GameMenuHelper.Instance.Reward;
+				reward.Show(100, true, 50, 0, 0, 0, 0, null, null, null);
+				Assert.Equal("Empty", Dot(reward.Emergency));
+				reward.Show(100, true, 50, 0, 0, 0, 0, Data.GetPatientObjectDataNum(64), null, null);
+				Assert.Equal("Dot", Dot(reward.Emergency));
+			}
+		}
+
+		private static string Dot(UIButton emergency)
+		{
+			return ((UISprite)emergency.GetComponent<WidgetHelper>().Widgets[1]).spriteName;
+		}
+
 		// Emergencies keep coming: delivery after delivery, each the next emergency from the reward screen, the GPS
 		// offers only patients not delivered in the run and out of sight (not in a built cell), and no delivery fails.
 		[Fact]
