@@ -283,6 +283,7 @@ public class AccessorySheet : SSMenuSheet
             {
                 _manager.Notification.Add("Transaction failed, please try again later!", false);
             }
+            UpdateBuySellInfo(_current);
         }
     }
 

@@ -200,9 +200,15 @@ public class WheelsSheet : SSMenuSheet
             UpdateFunds();
         }
         else if (r.Error == "errNoFunds")
+        {
             _manager.Notification.Add("Not enough funds!", false);
+            UpdateBuySellInfo(_current);
+        }
         else
+        {
             _manager.Notification.Add("Transaction failed, please try again later!", false);
+            UpdateBuySellInfo(_current);
+        }
     }
 
     void SellItemCallback (APIResponse r)
@@ -220,7 +226,7 @@ public class WheelsSheet : SSMenuSheet
                 _vehicle.ActiveWheel = 0;
             _local.Save(_data);
             _manager.Notification.Add("You sell your '" + p.Name + "'", true);
-            UpdateBuySellInfo(p);
+            UpdateBuySellInfo(_current);
             UpdateFunds();
         }
         else if (r.Error == "errNoItem")
