@@ -92,6 +92,11 @@ public class FireUI : MonoBehaviour
     {
         _done = true;
 
+        UIEventListener.Get(JoyKnob).onDragStart -= new UIEventListener.VoidDelegate(OnDragStart);
+        UIEventListener.Get(JoyKnob).onDragEnd -= new UIEventListener.VoidDelegate(OnDragEnd);
+        UIEventListener.Get(JoyKnob).onDrag -= new UIEventListener.VectorDelegate(OnDrag);
+        UIEventListener.Get(WaterBtn).onPress -= new UIEventListener.BoolDelegate(OnPressWater);
+
         gameObject.SetActive(false);
     }
 
@@ -105,6 +110,7 @@ public class FireUI : MonoBehaviour
         UIEventListener.Get(JoyKnob).onDragStart -= new UIEventListener.VoidDelegate(OnDragStart);
         UIEventListener.Get(JoyKnob).onDragEnd -= new UIEventListener.VoidDelegate(OnDragEnd);
         UIEventListener.Get(JoyKnob).onDrag -= new UIEventListener.VectorDelegate(OnDrag);
+        UIEventListener.Get(WaterBtn).onPress -= new UIEventListener.BoolDelegate(OnPressWater);
 
         if (_onCloseCallback != null)
         {
@@ -123,6 +129,7 @@ public class FireUI : MonoBehaviour
         UIEventListener.Get(JoyKnob).onDragStart += new UIEventListener.VoidDelegate(OnDragStart);
         UIEventListener.Get(JoyKnob).onDragEnd += new UIEventListener.VoidDelegate(OnDragEnd);
         UIEventListener.Get(JoyKnob).onDrag += new UIEventListener.VectorDelegate(OnDrag);
+        UIEventListener.Get(WaterBtn).onPress += new UIEventListener.BoolDelegate(OnPressWater);
     }
 
     private void OnDragStart(GameObject go)
