@@ -147,7 +147,7 @@ public class AmbulanceVehicle : VehicleInputManager
         {
             int km = td / 1000;
             _prevDistance = TravelDistance - (td - (km * 1000));
-            AchievementManager.Instance.Report("distance", km + Mathf.RoundToInt( LocalPlayer.Instance().TotalMileage / 1000));
+            AchievementManager.Instance.Report("distance", TravelDistance / 1000 + Mathf.RoundToInt( LocalPlayer.Instance().TotalMileage / 1000));
         }
 
         float fc = FuelTank.FuelConsumed - _prevFuelConsumed;

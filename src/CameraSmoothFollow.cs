@@ -171,7 +171,7 @@ public class CameraSmoothFollow : MonoBehaviour {
               _mouseX += xdeg;
             }
           }
-          else if (touch.phase == TouchPhase.Ended)
+          else if ((touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) && touch.fingerId == _orbitFingerId)
           {
             _orbitActive = false;
             _orbitFingerId = -1;

@@ -70,8 +70,9 @@ public class CarGameManager : GameManager
         DestroyImmediate(eco.gameObject);
       }
     }
-    catch(Exception)
+    catch(Exception e)
     {
+      Debug.LogException(e);
     }
   }
 

@@ -56,7 +56,7 @@ public class DepotConfigurator : MonoBehaviour
       }
       else
       {
-        _sfxcurvolume -= Time.time * _sfxvolume / 1000.0f;
+        _sfxcurvolume -= Time.time * _sfxcurvolume / 1000.0f;
         if(_sfxcurvolume < _sfxvolume)
           _sfxcurvolume = _sfxvolume;
       

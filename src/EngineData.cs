@@ -35,7 +35,7 @@ public class EngineData : ScriptableObject
         }
         else if (prev == -1)
         {
-            return Mathf.RoundToInt(Mathf.Lerp(0.0f, TorqueCurve[TorqueCurve.Length - 1].torque, (10000.0f - rpm) / 10000.0f));
+            return Mathf.RoundToInt(Mathf.Lerp(0.0f, TorqueCurve[TorqueCurve.Length - 1].torque, (10000.0f - rpm) / (10000.0f - TorqueCurve[TorqueCurve.Length - 1].rpm)));
         }
         else
         {

@@ -115,7 +115,7 @@ public class IWHospitalCell: IWIntersection
 
         for (int i = 0; i < _arrows.Count; i++)
         {
-            if (_arrows[i].activeSelf)
+            if (_arrows[i] && _arrows[i].activeSelf)
             {
                 for (int j = 0; j < _arrows[i].transform.childCount; j++)
                 {

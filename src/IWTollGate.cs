@@ -2,7 +2,7 @@
  * Runs a toll gate or ferry barrier that counts vehicles inside its trigger. The first player
  * vehicle to enter opens a free gate directly or asks the game manager to charge, and the last one
  * leaving withdraws that request. Traffic cars open the gate on first entry and close it when the
- * last leaves. Disabling resets the player count and the barrier.
+ * last leaves. Disabling resets both counts and the barrier.
  */
 using UnityEngine;
 
@@ -116,6 +116,7 @@ public class IWTollGate : IWAsset
     void OnDisable()
     {
         _counter = 0;
+        _npccounter = 0;
 
         if (_tw)
         {

@@ -52,7 +52,7 @@ public class SceneRecorder : MonoBehaviour
 
     void Collect(Transform t)
     {
-        _samples.Add( t, new List<RecordSample>() );
+        _samples[t] = new List<RecordSample>();
         if ( Recursive )
         {
             for ( int a = 0; a < t.childCount; a++ )
@@ -91,7 +91,7 @@ public class SceneRecorder : MonoBehaviour
             {
                 List<RecordSample> l = Samples[t];
                 RecordSample template = l[l.Count - 1];
-                template.time -= ( 0.02f + offset );
+                template.time -= ( 0.02f - offset );
                 for ( int a = l.Count; a < count; a++ )
                 {
                     l.Add( new RecordSample( template.pos, template.rot, template.time ) );
@@ -121,7 +121,9 @@ public class SceneRecorder : MonoBehaviour
         if ( Samples.Count == 0 )
             return;
         float looktime = _startTime + ( _endTime - _startTime ) * time;
-        List<RecordSample> recs = Samples[this.transform];
+        List<RecordSample> recs = Samples[Objects[0]];
+        if ( recs.Count == 0 )
+            return;
         int ridx = ( int )( recs.Count * time );
         ridx--;
         if ( ridx < 0 )

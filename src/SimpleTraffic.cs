@@ -232,7 +232,7 @@ public class SimpleTraffic : MonoBehaviour
 
 		if (oldSpeed > _desiredSpeed)
 		{
-			if (_brakeIntensity != 1)
+			if (_brakeIntensity != 1 && _brakeMat != null)
 			{
 				_brakeIntensity = 1;
 				_brakeMat.SetFloat("_Intensity", _brakeIntensity);
@@ -240,7 +240,7 @@ public class SimpleTraffic : MonoBehaviour
 		}
 		else
 		{
-			if (_brakeIntensity != 0)
+			if (_brakeIntensity != 0 && _brakeMat != null)
 			{
 				_brakeIntensity = 0;
 				_brakeMat.SetFloat("_Intensity", _brakeIntensity);

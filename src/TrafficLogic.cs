@@ -279,7 +279,7 @@ public class TrafficLogic : CarController
 
         float angleBlend = SidedAngle(fwd, nextFwd);
         float tempAngle = SidedAngle(fwd, _next.Transf.forward);
-        angleBlend = (angleBlend + angleBlend) / 2;
+        angleBlend = (angleBlend + tempAngle) / 2;
         _control.steerInput = Mathf.Lerp(0f, 1f, Math.Abs(angleBlend) / _control.steerMax);
         _control.steerInput = angleBlend > 0 ? _control.steerInput : -_control.steerInput;
         _control.steerInput = Mathf.Clamp(_control.steerInput, -1f, 1f);

@@ -95,6 +95,7 @@ public class TrafficManager : MonoBehaviour
     private void OnEnable()
     {
         SetActiveSet();
+        StopAllCoroutines();
         StartCoroutine(TrafficCycle());
 
     }

@@ -72,13 +72,13 @@ public class VehicleInputManager : CarController
 		vid.Add( "pos", new float[] {
 			(float)System.Math.Round( _transf.position.x, 2 ),
 			(float)System.Math.Round( _transf.position.y, 2 ),
-			(float)System.Math.Round( _transf.position.z )
+			(float)System.Math.Round( _transf.position.z, 2 )
 		});
 
 		vid.Add( "rot", new float[] {
 			(float)System.Math.Round( _transf.eulerAngles.x, 2 ),
 			(float)System.Math.Round( _transf.eulerAngles.y, 2 ),
-			(float)System.Math.Round( _transf.eulerAngles.z )
+			(float)System.Math.Round( _transf.eulerAngles.z, 2 )
 		});
 
 		return vid;
@@ -304,7 +304,7 @@ public class VehicleInputManager : CarController
 		{
 			foreach( ParticleSystem es in _exhausts )
 			{
-				if( FuelTank.currentFuel > 0 )
+				if( FuelTank == null || FuelTank.currentFuel > 0 )
 				{
 					es.emissionRate = drivetrain.rpm * 0.012f;
 					es.startSpeed = drivetrain.rpm * 0.0005f;
@@ -317,7 +317,7 @@ public class VehicleInputManager : CarController
 			}
 		}
 
-		if( FuelTank != null )
+		if( FuelTank != null && _fuelui != null )
 		{
 			_fuelui.fillAmount = FuelTank.currentFuel / FuelTank.tankCapacity;
 			if( _fuelui.fillAmount >= 0.5f ) _fuelui.color = SSTools.darkgreen;
@@ -497,7 +497,7 @@ public class VehicleInputManager : CarController
 		{
 			dt.autoReverse = false;
 		}
-		if( gearbox > 1 )
+		if( gearbox > 2 )
 			dt.shifter = true;
 		if( gearbox > 1 )
 			dt.automatic = false;

@@ -223,5 +223,6 @@ namespace UnityEngine
 		internal bool _started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
+		public void StopAllCoroutines() => Coroutines.All.ForEach(c => c.Done |= c.Owner == this);
 	}
 }

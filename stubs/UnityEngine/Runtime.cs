@@ -77,13 +77,16 @@ namespace UnityEngine
 		static HashSet<string> _buttonsDown = new HashSet<string>(), _buttonsUp = new HashSet<string>();
 		static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 		static string[] _joysticks = new string[0];
+		static Touch[] _touches = new Touch[0];
 
-		// Host-facing: a key or button pressed for the next frame (released the frame after), the accelerometer, an axis, the joysticks
+		// Host-facing: a key or button pressed for the next frame (released the frame after), the accelerometer, an axis, the joysticks,
+		// the touches (kept until set again)
 		public static void SetKeyDown(KeyCode key) => _keysDown.Add(key);
 		public static void SetButtonDown(string buttonName) => _buttonsDown.Add(buttonName);
 		public static void SetAcceleration(Vector3 value) => acceleration = value;
 		public static void SetAxis(string axisName, float value) => _axes[axisName] = value;
 		public static void SetJoystickNames(string[] names) => _joysticks = names ?? new string[0];
+		public static void SetTouches(params Touch[] touches) => _touches = touches;
 
 		public static bool GetKeyDown(KeyCode key) => _keysDown.Contains(key);
 		public static bool GetButtonDown(string buttonName) => _buttonsDown.Contains(buttonName);
@@ -91,8 +94,8 @@ namespace UnityEngine
 		public static float GetAxisRaw(string axisName) => _axes.TryGetValue(axisName, out float v) ? v : 0f;
 		public static string[] GetJoystickNames() => (string[])_joysticks.Clone();
 		public static Vector3 acceleration { get; private set; }
-		public static int touchCount => 0;
-		public static Touch[] touches => new Touch[0];
+		public static int touchCount => _touches.Length;
+		public static Touch[] touches => (Touch[])_touches.Clone();
 
 		internal static void EndFrame()
 		{
@@ -108,6 +111,7 @@ namespace UnityEngine
 			_buttonsUp.Clear();
 			_axes.Clear();
 			_joysticks = new string[0];
+			_touches = new Touch[0];
 			acceleration = Vector3.zero;
 		}
 	}

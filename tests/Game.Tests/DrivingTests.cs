@@ -85,6 +85,7 @@ namespace Game.Tests
 					Assert.True((Vehicle.eulerAngles.y - heading + 360f) % 360f is > 180f and < 355f, mode);
 					game.Do(stop).Do("wait 3");
 					Assert.Equal(0, Speed(game));
+					Assert.Equal(gearbox == "Shifter", Drivetrain.shifter);
 					if (gearbox == "Manual")
 					{
 						Assert.Contains("ButtonInput/Manual/Gear2/Label: 2 [green]", game.Show());
@@ -178,6 +179,26 @@ namespace Game.Tests
 				Assert.InRange(Speed(game), set - 3, set + 3);
 				game.Do("press ButtonInput/Brake on", "wait 3");
 				Assert.DoesNotContain("CruiseControl", game.Show());
+
+				// A drag in mid-screen orbits the chase camera (a quarter of the zone's width is 45 degrees), and goes on
+				// while another finger, off the zone, is lifted.
+				Transform cam = vim.CameraScript.transform;
+				float yaw = cam.eulerAngles.y;
+				Touch orbit = new Touch { fingerId = 0, position = new Vector2(400f, 400f) };
+				Touch other = new Touch { fingerId = 1, position = new Vector2(1200f, 100f) };
+				foreach (var (x, phase, otherPhase) in new[] { (400f, TouchPhase.Began, TouchPhase.Stationary), (592f, TouchPhase.Moved, TouchPhase.Began),
+					(592f, TouchPhase.Stationary, TouchPhase.Ended), (784f, TouchPhase.Moved, TouchPhase.Stationary) })
+				{
+					orbit.position = new Vector2(x, 400f);
+					orbit.phase = phase;
+					other.phase = otherPhase;
+					Input.SetTouches(orbit, other);
+					game.Runner.Frame();
+				}
+				orbit.phase = TouchPhase.Stationary;
+				Input.SetTouches(orbit);
+				game.Do("wait 1");
+				Assert.InRange((cam.eulerAngles.y - yaw + 360f) % 360f, 85f, 95f);
 			}
 		}
 

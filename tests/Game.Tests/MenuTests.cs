@@ -306,7 +306,9 @@ namespace Game.Tests
 		{
 			using (GameRun game = GameRun.Menu())
 			{
-				game.Do("tap OptionsBtn", "wait 2", "slide Music 0.3");
+				AudioSource depot = GameObject.Find("Depot").GetComponent<AudioSource>();
+				Assert.True(depot.volume > 0.05f);
+				game.Do("tap OptionsBtn", "wait 2", "slide Music 0.3", "slide SoundFx 0");
 				Assert.Equal(0.3f, GameObject.Find("_GameManager_").GetComponent<AudioSource>().volume, 3);
 				game.Do("tap Wheel", "tap QualityLow", "tap Manual");
 				Assert.Contains("Notification: Steering wheel", game.Show());
@@ -314,6 +316,7 @@ namespace Game.Tests
 				Assert.Equal(Quality.eLow, Local.GameQuality);
 				Assert.Equal(2, (int)Local.Gearbox);
 				game.Do("wait 16", "tap TrafficOff");
+				Assert.True(depot.volume < 0.001f);
 				Assert.Contains("Notification: Traffic 'Off'", game.Show());
 				Assert.False(Local.Traffic);
 			}

@@ -150,8 +150,8 @@ namespace Game.Tests
 		}
 
 		// The toll is the gate's share of the ad value, rounded to whole dollars (halves to even) on the label and in
-		// the charge alike. A free gate, and a SimpleTraffic car (the host's second kind), opens the barrier at once;
-		// the car closes it on leaving.
+		// the charge alike. A free gate, and a SimpleTraffic car (the host's second kind), opens the barrier at once (the
+		// car again when the gate is switched off and on with the car in it); the car closes it on leaving.
 		[Fact]
 		public void TheTollIsTheRoundedShareOfTheAdValueAndFreeGatesAndTrafficOpenAtOnce()
 		{
@@ -169,6 +169,11 @@ namespace Game.Tests
 				IWTollGate ferry = Gate("Ferry");
 				GameObject car = Object.Instantiate(WorldTraffic.Cars()[1]);
 				car.transform.position = ferry.transform.position + Vector3.up;
+				game.Do("wait 2");
+				Assert.True(Open(ferry));
+				ferry.gameObject.SetActive(false);
+				game.Do("wait 0.5");
+				ferry.gameObject.SetActive(true);
 				game.Do("wait 2");
 				Assert.True(Open(ferry));
 				car.transform.position += new Vector3(0f, 0f, 30f);

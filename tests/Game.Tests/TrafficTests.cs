@@ -184,6 +184,58 @@ namespace Game.Tests
 			}
 		}
 
+		// A crossing's lights give green to its roads one after another, one change a cycle (5 s, then 2.5 s of blinking
+		// and yellow), also after their manager was switched off and on.
+		[Fact]
+		public void TheLightsKeepOneCycleAfterTheirManagerIsSwitchedOffAndOn()
+		{
+			using (GameRun game = World("0_0"))
+			{
+				TrafficManager tm = Part("0_0", "TrafficLights").GetComponent<TrafficManager>();
+				System.Func<TrafficWaypoint> green = () => tm.Sets.Single(s => !s.Waypoints[0].Stop).Waypoints[0];
+				TrafficWaypoint g = green();
+				Assert.True(Until(game, 10, () => green() != g));
+				game.Do("wait 2");
+				tm.enabled = false;
+				tm.enabled = true;
+				int changes = 0;
+				g = green();
+				Until(game, 8, () =>
+				{
+					changes += green() != g ? 1 : 0;
+					g = green();
+					return false;
+				});
+				Assert.Equal(1, changes);
+			}
+		}
+
+		// SimpleTraffic cars without a brake light drive and stop at red as the others do, with no error logged.
+		[Fact]
+		public void SimpleCarsWithoutABrakeLightDriveAndStopAtRed()
+		{
+			using (GameRun game = World("0_0"))
+			{
+				GameObject kind = WorldTraffic.Cars()[1];
+				kind.GetComponent<SimpleTraffic>().BrakeLight = null;
+				TrafficSystem.Instance().Prefabs = new[] { kind };
+				Clear(game);
+				var log = new System.IO.StringWriter();
+				System.IO.TextWriter console = System.Console.Out;
+				System.Console.SetOut(log);
+				try
+				{
+					Assert.True(Until(game, 60, () => Cars.Any(c => WorldTraffic.Speed(c) < 0.1f && WorldTraffic.Next(c.gameObject) is TrafficWaypoint next
+						&& next.Stop && (next.Transf.position - c.position).magnitude < 3.5f)));
+				}
+				finally
+				{
+					System.Console.SetOut(console);
+				}
+				Assert.DoesNotContain("Exception", log.ToString());
+			}
+		}
+
 		[Fact]
 		public void SuspendHoldsTheCarsResumeLetsThemGoAndClearRemovesEveryCar()
 		{

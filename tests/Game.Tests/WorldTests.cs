@@ -107,6 +107,27 @@ namespace Game.Tests
 			}
 		}
 
+		// In the hospital's cell the GPS lights the way out (ExitToSouth); its piece shows only while it points the
+		// player's way, also in a cell with one of its arrows unassigned.
+		[Fact]
+		public void AHospitalArrowTurnsWithThePlayerWithAnArrowUnassigned()
+		{
+			using (GameRun game = GameRun.StartDriving())
+			{
+				((IWHospitalCell)IWManager.Instance.Cells["3_2"].cell).EnterFromNorth = null;
+				game.Do("goto 3_2", "wait 2", "tap GPS", "wait 1", "tap NavFuel", "wait 1");
+				Assert.True(Shown("3_2", "ExitToSouth"));
+				Transform piece = Part("3_2", "ExitToSouth/Piece").transform;
+				Transform vehicle = IWPlayer.Instance.Transf;
+				foreach (bool along in new[] { false, true })
+				{
+					vehicle.rotation = Quaternion.LookRotation(along ? piece.forward : -piece.forward);
+					game.Runner.Frame();
+					Assert.Equal(along, piece.gameObject.activeSelf);
+				}
+			}
+		}
+
 		[Fact]
 		public void Job36TheDepotShowsItsUpgradesAndItsButtonReturnsToTheMenu()
 		{
