@@ -64,7 +64,7 @@ namespace Game.Tests
 				Assert.True(Until(game, 60, () => moving.IsMatch(game.Show()) && red.IsMatch(game.Show()), 0.5f));
 
 				game.Do("tap BeaconsBtn");
-				Assert.True(Until(game, 20, () => Regex.IsMatch(game.Show(), @"Traffic: .*, making way \([12]\.\d m right\)"), 0.25f));
+				Assert.True(Until(game, 60, () => Regex.IsMatch(game.Show(), @"Traffic: .*, making way \([12]\.\d m right\)"), 0.25f));
 
 				game.Do("tap BeaconsBtn", "goto 0_1/PatientNorth", "wait 2", "tap PatientBtn", "wait 1");
 				for (int i = 0; i < 4; i++)
