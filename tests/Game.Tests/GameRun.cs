@@ -59,6 +59,23 @@ namespace Game.Tests
 			return Runner.Screen();
 		}
 
+		// What the engine and platform stand-ins print (opened pages, the achievements UI, logged errors) while `run` runs.
+		public string Printed(Action run)
+		{
+			TextWriter console = Console.Out;
+			var printed = new StringWriter();
+			Console.SetOut(printed);
+			try
+			{
+				run();
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return printed.ToString();
+		}
+
 		// The Welcome sheet of a new game (or of the save in `folder`), the first-run info box closed.
 		public static GameRun Menu(string folder = null)
 		{

@@ -28,21 +28,9 @@ namespace Game.Tests
 			Local.Funds = funds;
 		}
 
-		// What the engine and platform stand-ins print (opened pages, the achievements UI) while `commands` run.
 		private static string Printed(GameRun game, params string[] commands)
 		{
-			TextWriter console = Console.Out;
-			var printed = new StringWriter();
-			Console.SetOut(printed);
-			try
-			{
-				game.Do(commands);
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			return printed.ToString();
+			return game.Printed(() => game.Do(commands));
 		}
 
 		// A part of the vehicle standing in the garage.

@@ -220,19 +220,9 @@ namespace Game.Tests
 				kind.GetComponent<SimpleTraffic>().BrakeLight = null;
 				TrafficSystem.Instance().Prefabs = new[] { kind };
 				Clear(game);
-				var log = new System.IO.StringWriter();
-				System.IO.TextWriter console = System.Console.Out;
-				System.Console.SetOut(log);
-				try
-				{
-					Assert.True(Until(game, 60, () => Cars.Any(c => WorldTraffic.Speed(c) < 0.1f && WorldTraffic.Next(c.gameObject) is TrafficWaypoint next
-						&& next.Stop && (next.Transf.position - c.position).magnitude < 3.5f)));
-				}
-				finally
-				{
-					System.Console.SetOut(console);
-				}
-				Assert.DoesNotContain("Exception", log.ToString());
+				string log = game.Printed(() => Assert.True(Until(game, 60, () => Cars.Any(c => WorldTraffic.Speed(c) < 0.1f
+					&& WorldTraffic.Next(c.gameObject) is TrafficWaypoint next && next.Stop && (next.Transf.position - c.position).magnitude < 3.5f))));
+				Assert.DoesNotContain("Exception", log);
 			}
 		}
 
