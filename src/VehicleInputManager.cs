@@ -248,7 +248,7 @@ public class VehicleInputManager : CarController
 	#endregion
 
 
-	#region PrimeIcon_Default
+	#region MonoBehaviour
 	protected override void Awake()
 	{
 		base.Awake();
@@ -522,7 +522,7 @@ public class VehicleInputManager : CarController
 	public void SetSuspensionProperties( float mass, float frontCoef = 1, float rearCoef = 1 )
 	{
 		Wheel[] wheels = _axles.allWheels;
-		float force = (mass * 9.8f) / (float)wheels.Length;
+		float force = (mass * 9.8f) / wheels.Length;
 		float forceFactor = force / _axles.rearAxle.suspensionTravel;
 		forceFactor *= 1.25f;
 		_axles.frontAxle.suspensionRate = forceFactor * frontCoef;
@@ -629,7 +629,7 @@ public class VehicleInputManager : CarController
 	void PerformHornAction( object args )
 	{
 		bool press = (bool)args;
-		if( (bool)HornAudio )
+		if( HornAudio )
 		{
 			if( press )
 			{
@@ -1031,7 +1031,7 @@ public class VehicleInputManager : CarController
 		for( int i = 0; i < PaintDirtTargets.Length; i++ )
 		{
 			Renderer r = PaintDirtTargets[i];
-			if( (bool)r )
+			if( r )
 			{
 				Material[] M = r.sharedMaterials;
 				M[ 0 ] = p.Mat;
@@ -1050,10 +1050,10 @@ public class VehicleInputManager : CarController
 			}
 		}
 
-		if( (bool)Aluminium )
+		if( Aluminium )
 			Aluminium.SetFloat( _dirtid, _dirt );
 
-		if( (bool)Chrome )
+		if( Chrome )
 			Chrome.SetColor( _reflectcolorid, Color.Lerp( SSTools.reflectiongrey, Color.black, 1 - _dirt ) );
 	}
 
@@ -1062,7 +1062,7 @@ public class VehicleInputManager : CarController
 		for( int i = 0; i < PaintDirtTargets.Length; i++ )
 		{
 			Renderer r = PaintDirtTargets[i];
-			if( (bool)r )
+			if( r )
 			{
 				Material[] M = r.sharedMaterials;
 				M[ 0 ].SetFloat ( _dirtid, _dirt );
@@ -1070,10 +1070,10 @@ public class VehicleInputManager : CarController
 			}
 		}
 
-		if( (bool)Aluminium )
+		if( Aluminium )
 			Aluminium.SetFloat( _dirtid, _dirt );
 
-		if( (bool)Chrome )
+		if( Chrome )
 			Chrome.SetColor( _reflectcolorid, Color.Lerp( SSTools.reflectiongrey, Color.black, 1 - _dirt ) );
 	}
 
