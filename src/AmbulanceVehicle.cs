@@ -9,7 +9,7 @@ public class AmbulanceVehicle : VehicleInputManager
 
     private SSTools.CallbackArg _onCompleted;
     private PatientUI _pui;
-    private vp_Timer _temp;
+    private vp_Timer _loadingTimer;
     private IWPatient _patient;
     private float _prevspeed;
     private int _prevDistance;
@@ -99,7 +99,7 @@ public class AmbulanceVehicle : VehicleInputManager
 
         CloseDoors();
 
-        _temp = vp_Timer.In(2.0f, () =>
+        _loadingTimer = vp_Timer.In(2.0f, () =>
         {
             _patient.EnableTrigger = false;
             SetDoorSpring(800.0f);
@@ -131,8 +131,6 @@ public class AmbulanceVehicle : VehicleInputManager
         base.FixedUpdate();
 
         AchievementManager.Instance.Report("speed", Mathf.RoundToInt(drivetrain.FakeVeloKmh));
-
-        Rigidbody rb = GetComponent<Rigidbody>();
 
         if (_prevspeed - drivetrain.FakeVeloKmh > 50.0f)
         {
