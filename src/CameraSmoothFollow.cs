@@ -197,8 +197,6 @@ public class CameraSmoothFollow : MonoBehaviour {
     pos -= rot * Vector3.forward * _dist;
     
     
-    float step = (Target.position - pos).magnitude;
-    
     //The standard position
     float standardHeight = Target.position.y + Height;
     p.y = standardHeight;
@@ -209,12 +207,11 @@ public class CameraSmoothFollow : MonoBehaviour {
       // A solid hit sets the wanted height to the hit point and the wanted distance to its
       // horizontal distance: a hit 5 away and 3 up gives sqrt(25 - 9) = 4. A trigger hit changes
       // nothing.
-      if (Physics.Raycast(Target.position, dir, out hit, dir.magnitude, (int) CollisionLayers))
+      if (Physics.Raycast(Target.position, dir, out hit, dir.magnitude, CollisionLayers))
       {
         if (!hit.collider.isTrigger)
         {
           Debug.DrawLine(Target.position, hit.point, Color.red);
-          float d = (Target.position - _transf.position).magnitude; 
           _wantedHeight = hit.point.y;
           float y = hit.point.y - Target.position.y; //y distance from hitpoint to target pos
           _wantedDistance = Mathf.Sqrt(hit.distance * hit.distance - y * y);
@@ -227,8 +224,6 @@ public class CameraSmoothFollow : MonoBehaviour {
       }     
     
     pos.y = currentHeight;
-    
-    float distance = (Target.position - pos).magnitude;
     
     // Set the camera position and look at the target
     _transf.position = pos;

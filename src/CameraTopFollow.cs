@@ -47,7 +47,7 @@ public class CameraTopFollow : MonoBehaviour
       foreach(float f in _smooth)
         d += f;
 
-      d /= (float) _smooth.Length;
+      d /= _smooth.Length;
       
       Vector3 lpos = _pos;
       lpos.y += ZoomAmount * d;

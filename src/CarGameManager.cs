@@ -51,7 +51,7 @@ public class CarGameManager : GameManager
         sp.Translate(Vector3.up * 0.8f);
       }
       
-      _localVehicle = (GameObject) Instantiate(GameData.GetVehicle(vehicleID).Prefab, sp.position, sp.rotation);
+      _localVehicle = Instantiate(GameData.GetVehicle(vehicleID).Prefab, sp.position, sp.rotation);
       _localVehicle.SetActive(true);
       
       // The shared spawn point is put back, so later spawns start from the same place.
