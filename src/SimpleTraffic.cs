@@ -51,7 +51,7 @@ public class SimpleTraffic : MonoBehaviour
 	float _turnIntensity = 0;
 	float _turnBlinkTime = 0;
 	AudioSource _audio;
-	TurnDirection _turn = 0;
+	TurnDirection _turn = TurnDirection.None;
 	IWGameManager _iwg;
 
 	void Awake()
@@ -249,7 +249,7 @@ public class SimpleTraffic : MonoBehaviour
 
 		if (_turnLeftMat != null && _turnRightMat != null)
 		{
-			if (_turn != 0)
+			if (_turn != TurnDirection.None)
 			{
 				if (_turnBlinkTime < Time.time)
 				{
@@ -299,22 +299,22 @@ public class SimpleTraffic : MonoBehaviour
 			return;
 		}
 		_last = _next;
-		TrafficWaypoint temp;
+		TrafficWaypoint next;
 		if (_forward != null)
 		{
-			temp = _forward;
+			next = _forward;
 		}
 		else
 		{
-			temp = GetNextWaypoint(_next);
+			next = GetNextWaypoint(_next);
 		}
-		if (temp)
+		if (next)
 		{
-			_forward = GetNextWaypoint(temp);
+			_forward = GetNextWaypoint(next);
 			if (_forward)
 			{
-				_fwddistance = (temp.transform.position - _forward.transform.position).magnitude;
-				UpdateNextWaypoint(temp);
+				_fwddistance = (next.transform.position - _forward.transform.position).magnitude;
+				UpdateNextWaypoint(next);
 			}
 			else
 			{
@@ -325,16 +325,16 @@ public class SimpleTraffic : MonoBehaviour
 		else
 		{
 			// Reached end
-			_next = temp;
+			_next = next;
 			TrafficSystem.Instance().RemoveRunning(gameObject);
 		}
 		if (_last != null)
 		{
-			if (_last.Turn != 0)
+			if (_last.Turn != TurnDirection.None)
 				_turn = _last.Turn;
 			else if (_next != null)
 			{
-				if (_next.Turn != 0)
+				if (_next.Turn != TurnDirection.None)
 					_turn = _next.Turn;
 				else if (_forward != null)
 				{
@@ -358,12 +358,12 @@ public class SimpleTraffic : MonoBehaviour
 		return next;
 	}
 
-	void UpdateNextWaypoint(TrafficWaypoint temp)
+	void UpdateNextWaypoint(TrafficWaypoint next)
 	{
 		// Remove the vehicle at the waypoint from old waypoint and adds it to new waypoint
 		_next.RemoveSimpleVehicle(this);
-		temp.AddSimpleVehicle(this);
-		_next = temp;
+		next.AddSimpleVehicle(this);
+		_next = next;
 		// Update travel distance and traffic ray length
 		TravelDistance += _totalDistance; // Set de DistanceTraveled to the last recorded _totalDistance
 		_totalDistance = (_next.transform.position - _transf.position).magnitude; // Set the _totalDistance to total distance to the next waypoint

@@ -151,8 +151,6 @@ public class TrafficLogic : CarController
         {
             return;
         }
-        float speedms = _desiredSpeed;
-
         // convert kmh
         _speed = _desiredSpeed * 3.6f;
 
@@ -186,37 +184,37 @@ public class TrafficLogic : CarController
                 _nextRay = Time.time + 0.08f;
             }
         }
-        float temp = -1f;
+        float decel = -1f;
         if (_hit)
         {
             // 1. distance between 20 and 12 => moderate the speed to avoid large differences in the speed when it reaches the obstacle.
             if (_lastHit.distance < 20 && _lastHit.distance >= 12)
             {
                 _desiredSpeed = Mathf.MoveTowards(_desiredSpeed, _desiredSpeed / 3, Time.deltaTime * 10f);
-                temp = UpdateTrafficObstacles();
-                if (temp >= 0 && temp < _desiredSpeed)
+                decel = UpdateTrafficObstacles();
+                if (decel >= 0 && decel < _desiredSpeed)
                 {
-                    _desiredSpeed = temp;
+                    _desiredSpeed = decel;
                 }
             }
             // 2. distance between 12 and 3 => reduce the speed further
             else if (_lastHit.distance < 12 && _lastHit.distance >= 3)
             {
                 _desiredSpeed = Mathf.MoveTowards(_desiredSpeed, _desiredSpeed / 4, Time.deltaTime * 12f);
-                temp = UpdateTrafficObstacles();
-                if (temp >= 0 && temp < _desiredSpeed)
+                decel = UpdateTrafficObstacles();
+                if (decel >= 0 && decel < _desiredSpeed)
                 {
-                    _desiredSpeed = temp;
+                    _desiredSpeed = decel;
                 }
             }
             // 3. distance between 3 and 0.5 => speed should trend towards 0
             else if (_lastHit.distance < 3 && _lastHit.distance >= 0.5)
             {
                 _desiredSpeed = Mathf.MoveTowards(_desiredSpeed, 0, Time.deltaTime * 24f);
-                temp = UpdateTrafficObstacles();
-                if (temp >= 0 && temp < _desiredSpeed)
+                decel = UpdateTrafficObstacles();
+                if (decel >= 0 && decel < _desiredSpeed)
                 {
-                    _desiredSpeed = temp;
+                    _desiredSpeed = decel;
                 }
             }
             else if (_lastHit.distance < 0.5)
@@ -258,10 +256,10 @@ public class TrafficLogic : CarController
         {
             _forced_drive = false;
 
-            temp = UpdateTrafficObstacles();
-            if (temp >= 0)
+            decel = UpdateTrafficObstacles();
+            if (decel >= 0)
             {
-                _desiredSpeed = temp;
+                _desiredSpeed = decel;
             }
             else
             {
@@ -363,20 +361,20 @@ public class TrafficLogic : CarController
 
     private float UpdateTrafficObstacles()
     {
-        float temp = -1f;
+        float newMaxSpeed = -1f;
         _distance = (_next.Transf.position - RaycastOrigin.position).magnitude;
 
         if (_next.Stop)
         {
-            temp = Mathf.Lerp(_next.SpeedLimit / 3.6f, 2f, 5f / (_distance + 0.1f));
+            newMaxSpeed = Mathf.Lerp(_next.SpeedLimit / 3.6f, 2f, 5f / (_distance + 0.1f));
             if (_distance < 1 && drivetrain.velo < 5.5)
             {
                 _body.velocity = Vector3.zero;
                 _body.angularVelocity = Vector3.zero;
-                temp = 0;
+                newMaxSpeed = 0;
             }
         
-            return temp;
+            return newMaxSpeed;
         }
 
         if (_next != null && _next.AdditionalPriorities != null && _next.AdditionalPriorities.Length > 0)
@@ -386,8 +384,8 @@ public class TrafficLogic : CarController
                 if (tw.GetSimpleVehicleCount() > 0)
                 {
                     float brakeTime = GetTimeToImpact(_desiredSpeed, _distance);
-                    temp = StopVehicleTime(brakeTime, 2);
-                    return temp;
+                    newMaxSpeed = StopVehicleTime(brakeTime, 2);
+                    return newMaxSpeed;
                 }
             }
         }
@@ -400,8 +398,8 @@ public class TrafficLogic : CarController
                 if (tw.GetSimpleVehicleCount() > 0)
                 {
                     float brakeTime = GetTimeToImpact(_desiredSpeed, _distance + _fwddistance / 2);
-                    temp = StopVehicleTime(brakeTime, 3);
-                    return temp;
+                    newMaxSpeed = StopVehicleTime(brakeTime, 3);
+                    return newMaxSpeed;
                 }
             }
         }
@@ -409,8 +407,8 @@ public class TrafficLogic : CarController
         if (_next.Characters.Count > 0)
         {
             float tti = GetTimeToImpact(_desiredSpeed, _distance);
-            temp = StopVehicleImpact(tti, 4);
-            return temp;
+            newMaxSpeed = StopVehicleImpact(tti, 4);
+            return newMaxSpeed;
         }
 
         if (_forward != null)
@@ -432,7 +430,7 @@ public class TrafficLogic : CarController
         _brakeAmount = -1f;
         _brakeType = 0;
 
-        return temp;
+        return newMaxSpeed;
     }
 
     private float StopVehicleImpact(float tti, int type)
@@ -583,8 +581,7 @@ public class TrafficLogic : CarController
         vec2.y = 0;
         float ang = Vector3.Angle(vec2, vec1);
         float sign = (Vector3.Dot(vec2, left) > 0) ? 1.0F : -1.0F;
-        float finalAngle = sign * ang;
-        return finalAngle;
+        return sign * ang;
     }
 
     private void OnTriggerEnter(Collider col)
@@ -613,23 +610,23 @@ public class TrafficLogic : CarController
 
         _last = _next;
 
-        TrafficWaypoint temp;
+        TrafficWaypoint next;
         if (_forward != null)
         {
-            temp = _forward;
+            next = _forward;
         }
         else
         {
-            temp = GetNextWaypoint(_next);
+            next = GetNextWaypoint(_next);
         }
 
-        if (temp)
+        if (next)
         {
-            _forward = GetNextWaypoint(temp);
+            _forward = GetNextWaypoint(next);
             if (_forward)
             {
-                _fwddistance = (temp.transform.position - _forward.transform.position).magnitude;
-                UpdateNextWaypoint(temp);
+                _fwddistance = (next.transform.position - _forward.transform.position).magnitude;
+                UpdateNextWaypoint(next);
             }
             else
             {
@@ -638,7 +635,7 @@ public class TrafficLogic : CarController
         }
         else
         {
-            _next = temp;
+            _next = next;
             TrafficSystem.Instance().RemoveRunning(gameObject);
         }
 
@@ -678,12 +675,12 @@ public class TrafficLogic : CarController
         return ret;
     }
 
-    private void UpdateNextWaypoint(TrafficWaypoint temp)
+    private void UpdateNextWaypoint(TrafficWaypoint next)
     {
         _next.RemovePriorityVehicle(this);
-        temp.AddPriorityVehicle(this);
+        next.AddPriorityVehicle(this);
 
-        _next = temp;
+        _next = next;
 
         TravelDistance += _totalDistance;
 

@@ -180,7 +180,7 @@ public class TrafficSystem : MonoBehaviour
 
 	void Spawn(TrafficWaypoint wp)
 	{
-		GameObject car = Instantiate(Prefabs[Random.Range(0, Prefabs.Length)], wp.Transf.position, wp.Transf.rotation) as GameObject;
+		GameObject car = Instantiate(Prefabs[Random.Range(0, Prefabs.Length)], wp.Transf.position, wp.Transf.rotation);
 		car.SetActive(true);
 		// A SimpleTraffic car takes the waypoint it starts on by itself.
 		TrafficLogic tl = car.GetComponent<TrafficLogic>();
