@@ -17,29 +17,29 @@ public class EngineData : ScriptableObject
         }
 
         int i;
-        int prev = -1;
+        int next = -1;
 
         for (i = 0; i < TorqueCurve.Length; i++)
         {
             if (rpm <= TorqueCurve[i].rpm)
             {
-                prev = i;
+                next = i;
                 i--;
                 break;
             }
         }
 
-        if (prev == 0)
+        if (next == 0)
         {
             return Mathf.RoundToInt(Mathf.Lerp(0.0f, TorqueCurve[0].torque, 1.0f - ((float)TorqueCurve[0].rpm - rpm) / TorqueCurve[0].rpm));
         }
-        else if (prev == -1)
+        else if (next == -1)
         {
             return Mathf.RoundToInt(Mathf.Lerp(0.0f, TorqueCurve[TorqueCurve.Length - 1].torque, (10000.0f - rpm) / (10000.0f - TorqueCurve[TorqueCurve.Length - 1].rpm)));
         }
         else
         {
-            return Mathf.RoundToInt(Mathf.Lerp(TorqueCurve[i].torque, TorqueCurve[prev].torque, ((float)TorqueCurve[i].rpm - rpm) / ((float)TorqueCurve[i].rpm - TorqueCurve[prev].rpm)));
+            return Mathf.RoundToInt(Mathf.Lerp(TorqueCurve[i].torque, TorqueCurve[next].torque, ((float)TorqueCurve[i].rpm - rpm) / ((float)TorqueCurve[i].rpm - TorqueCurve[next].rpm)));
         }
     }
 
