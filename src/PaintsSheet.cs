@@ -21,7 +21,7 @@ public class PaintsSheet : SSMenuSheet
 	private Transform _initialCenterOn;
 	private PaintProperties _current;
 	private VehicleProperties _vehicle;
-	private VehicleInputManager _vehiclim;
+	private VehicleInputManager _vim;
 	private Color _customPrevColor;
 	private Color _customNewColor;
 
@@ -29,12 +29,12 @@ public class PaintsSheet : SSMenuSheet
 	{
 		set
 		{
-			if(_vehiclim != value)
+			if(_vim != value)
 			{
 				_current = null;
 			}
 			
-			_vehiclim = value;
+			_vim = value;
 		}
 	}
 
@@ -221,7 +221,7 @@ public class PaintsSheet : SSMenuSheet
 		BuySellBtn.isEnabled = (!p.Owned && !locked) || (p.Custom && !locked);
 		BuySellBtn.UpdateColor(true);
 
-		_vehiclim.SetPaint(p);
+		_vim.SetPaint(p);
 	}
 
 	public void OnBuySellButton()
