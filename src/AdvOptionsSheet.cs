@@ -213,8 +213,8 @@ public class AdvOptionsSheet : MenuSheet
 	{
 		if(status == SavedGameRequestStatus.Success)
 		{
-			ISavedGameClient savedGameClient1 = PlayGamesPlatform.Instance.SavedGame;
-			savedGameClient1.Delete(game);
+			ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
+			savedGameClient.Delete(game);
 
 			// also delete local save game
 			PlayerPrefs.DeleteKey("save");

@@ -296,18 +296,18 @@ public class MenuGameManager : MonoBehaviour
             if(r.Dict.Contains("items"))
             {
                 IList list = r.Dict["items"] as IList;
-                foreach(long item1 in list)
+                foreach(long itemId in list)
                 {
-                    int id = (int)item1;
+                    int id = (int)itemId;
                     _local.AddItem(id);
                 }
             }
             if(r.Dict.Contains("vehicles"))
             {
                 IList list = r.Dict["vehicles"] as IList;
-                foreach(IList item1 in list)
+                foreach(IList vehicle in list)
                 {
-                    int vehicleID = (int)((long)item1[0]);
+                    int vehicleID = (int)((long)vehicle[0]);
                     VehicleProperties carprop = _data.GetVehicle(vehicleID);
                     if(carprop != null)
                         carprop.Owned = true;

@@ -104,9 +104,9 @@ public class VehiclesSheet : SSMenuSheet
 			label.color = DefaultColor;
 		}
 
-		UILabel label2 = o.GetComponentInChildren<UILabel>();
+		UILabel centeredLabel = o.GetComponentInChildren<UILabel>();
 
-		label2.color = CenteredColor;
+		centeredLabel.color = CenteredColor;
 		
 		VehicleProperties vp = tag.ObjectValue as VehicleProperties;
 

@@ -311,9 +311,9 @@ public class WelcomeSheet : SSMenuSheet
 				
 				foreach(var o in items) 
 				{
-					int o2 = (int)((long)o);
+					int id = (int)((long)o);
 					
-					_local.AddItem(o2);
+					_local.AddItem(id);
 					
 				}
 				
