@@ -49,7 +49,7 @@ public class MenuGameManager : MonoBehaviour
         GameObject go = GameObject.Find("_GameData_");
         if(go == null)
         {
-            go = (GameObject)Instantiate(GameDataPrefab);
+            go = Instantiate(GameDataPrefab);
             go.name = "_GameData_";
         }
         _data = go.GetComponent<GameDataProperties>();

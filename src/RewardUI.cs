@@ -30,7 +30,7 @@ public class RewardUI : MonoBehaviour
         if ( _done )
             return;
         if( _onOkCallback != null )
-            _onOkCallback.Invoke((object)(_baseReward + _admoney) );
+            _onOkCallback.Invoke( _baseReward + _admoney );
         Hide();
     }
 

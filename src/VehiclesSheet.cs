@@ -148,11 +148,11 @@ public class VehiclesSheet : SSMenuSheet
 
 			if(vp.UnlockValue > _local.Patients)
 			{
-				((wh.Widgets[0] as UILabel).text) = (vp.UnlockValue - _local.Patients).ToString() + " fires, $" + vp.Price;
+				(wh.Widgets[0] as UILabel).text = (vp.UnlockValue - _local.Patients).ToString() + " fires, $" + vp.Price;
 			}
 			else if(vp.Price > _local.Funds)
 			{
-				((wh.Widgets[0] as UILabel).text) = "$" + (vp.Price - _local.Funds).ToString() + " needed";
+				(wh.Widgets[0] as UILabel).text = "$" + (vp.Price - _local.Funds).ToString() + " needed";
 			}
 			else if(vp.Price < 0)
 			{
