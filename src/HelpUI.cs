@@ -16,11 +16,6 @@ public class HelpUI : MonoBehaviour
     private SSTools.Callback _onCancelCallback;
 
 
-    public HelpUI()
-    {
-    }
-
-
     public void OnBuyMoney()
     {
         if (_done)

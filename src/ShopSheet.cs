@@ -131,7 +131,6 @@ public class ShopSheet : SSMenuSheet
         {
             BuyIAP.GetComponent<UIButton>().isEnabled = true;
             
-            WidgetHelper w = BuyIAP.GetComponent<WidgetHelper>();
             IAPDescription.text = p.metadata.localizedDescription;
             if(_local.IsFreeIap(p.definition.id))
             {
