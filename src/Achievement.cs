@@ -47,8 +47,7 @@ public class Achievement
 
 	protected void UnlockAchievement ()
 	{
-		string id = _id;
-		Social.ReportProgress(id, 100, (bool success) => {
+		Social.ReportProgress(_id, 100, (bool success) => {
 		});
 	}
 
@@ -56,8 +55,7 @@ public class Achievement
 	{
 		if (steps == 0)
 			return ;
-		string id = _id;
-		PlayGamesPlatform.Instance.IncrementAchievement(id, steps, (bool success) => {
+		PlayGamesPlatform.Instance.IncrementAchievement(_id, steps, (bool success) => {
 		});
 	}
 

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 public class AchievementManager
 {
-	Dictionary<string, BetterList<Achievement>>		_as = new Dictionary<string, BetterList<Achievement>>();
-	Dictionary<string, object>						_rt = new Dictionary<string, object>();
+	Dictionary<string, BetterList<Achievement>>		_achievements = new Dictionary<string, BetterList<Achievement>>();
+	Dictionary<string, object>						_tracked = new Dictionary<string, object>();
 
 	SSTools.CallbackArg								_unlockCallback;
 
@@ -42,11 +42,11 @@ public class AchievementManager
 		{
 			string			key = a.Keys[n];
 
-			if (_as.ContainsKey (key))
-				l = _as [key];
+			if (_achievements.ContainsKey (key))
+				l = _achievements [key];
 			else {
 				l = new BetterList<Achievement>();
-				_as.Add (key, l);
+				_achievements.Add (key, l);
 			}
 
 			InitializeAchievement (a, key);
@@ -61,8 +61,8 @@ public class AchievementManager
 		ReportTrack(key, args);
 
 		// Now report that to the given achievements
-		if (_as.ContainsKey(key)) {
-			BetterList<Achievement>		l = _as [key];
+		if (_achievements.ContainsKey(key)) {
+			BetterList<Achievement>		l = _achievements [key];
 			for (int i = 0; i < l.Count; i++) {
 				bool unlocked = l[i].Unlocked;
 				l[i].Report(key, args);
@@ -77,21 +77,21 @@ public class AchievementManager
 
 	void ReportTrack (string key, object args)
 	{
-		if (_rt.ContainsKey(key))
-			_rt[key] = args;
+		if (_tracked.ContainsKey(key))
+			_tracked[key] = args;
 		else
-			_rt.Add(key, args);
+			_tracked.Add(key, args);
 	}
 
 	void InitializeAchievement (Achievement a, string key)
 	{
-		if (_rt.ContainsKey(key))
-			a.Initialize (key, _rt [key]);
+		if (_tracked.ContainsKey(key))
+			a.Initialize (key, _tracked [key]);
 	}
 
 	public System.Collections.IDictionary Serialize ()
 	{
-		return _rt;
+		return _tracked;
 	}
 
 	public void DeSerialize (System.Collections.IDictionary d)
@@ -99,9 +99,9 @@ public class AchievementManager
 		if (d == null)
 			return ;
 
-		_rt.Clear ();
+		_tracked.Clear ();
 		foreach (string key in d.Keys) {
-			_rt.Add (key, d [key]);
+			_tracked.Add (key, d [key]);
 		}
 	}
 }
