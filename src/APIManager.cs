@@ -268,8 +268,8 @@ public class APIManager : MonoBehaviour
 			res.Add("fuelprice",1.195f);
 			res.Add("statserial","statserial");
 			res.Add("secure",true);
-			res.Add("timeofday",(float)0.25f);
-			res.Add("daylength",(int)1200);
+			res.Add("timeofday",0.25f);
+			res.Add("daylength",1200);
 			res.Add("savekey","savekey");
 			res.Add("items",_items);
 			res.Add("vehicles",SerializeVehicles());
@@ -408,8 +408,8 @@ public class APIManager : MonoBehaviour
 		else if (url.IndexOf("/buyfuel/")>=0)
 		{
 			int amount = SSTools.GetDictInt("amount",d);
-			bool trivial = SSTools.GetDictBool("funds",d);
-			if (trivial)
+			bool useFunds = SSTools.GetDictBool("funds",d);
+			if (useFunds)
 			{
 				int price = (int)(_local.FuelPrice * amount / 1000.0);
 				if (price < 0) price = 0;
