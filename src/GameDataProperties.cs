@@ -328,14 +328,12 @@ public class GameDataProperties : MonoBehaviour
 
         var textasset = Resources.Load(filename) as TextAsset;
 
-        filename = textasset.text;
-
         _podmap.Clear();
         _cat1pod.Clear();
         _cat2pod.Clear();
         _cat3pod.Clear();
 
-        var md = MiniJSONSS.Json.Deserialize(filename) as IDictionary;
+        var md = MiniJSONSS.Json.Deserialize(textasset.text) as IDictionary;
 
         foreach (var key in md.Keys)
         {
@@ -596,13 +594,13 @@ public class GameDataProperties : MonoBehaviour
         return 0;
     }
 
-    public int AvailableItemCount(int funds, int fires)
+    public int AvailableItemCount(int funds, int patients)
     {
         int c = 0;
 
         foreach (var v in Vehicles)
         {
-            if (v.UnlockValue <= fires && v.Price <= funds)
+            if (v.UnlockValue <= patients && v.Price <= funds)
             {
                 ++c;
             }
