@@ -68,7 +68,7 @@ public class GameManager : MonoBehaviour
 
                 if (data == null)
                 {
-                    data = Instantiate(GameDataPrefab) as GameObject;
+                    data = Instantiate(GameDataPrefab);
                     data.name = "_GameData_";
                 }
 

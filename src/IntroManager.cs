@@ -15,7 +15,7 @@ public class IntroManager : MonoBehaviour
 	public void Awake()
 	{
 		Application.targetFrameRate = 30;
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	public void Start()
