@@ -13,7 +13,7 @@ public class LevelLoader : MonoBehaviour
 	public Light LoadingLight;
 	public IWPatient Emergency;
 
-	private AsyncOperation _an;
+	private AsyncOperation _loadOperation;
 	private LocalPlayer _local;
 	private float _loadStart;
 
@@ -52,7 +52,7 @@ public class LevelLoader : MonoBehaviour
 		Application.backgroundLoadingPriority = ThreadPriority.Low;
 		if(_loadStart == 0f)
 		{
-			_an = SceneManager.LoadSceneAsync(Globals.NextLevelName);
+			_loadOperation = SceneManager.LoadSceneAsync(Globals.NextLevelName);
 			Globals.NextLevelName = null;
 		}
 
@@ -61,12 +61,12 @@ public class LevelLoader : MonoBehaviour
 
 	private void Update()
 	{
-		if(_an != null)
+		if(_loadOperation != null)
 		{
-			ProgressLabel.text = "Loading... " + Mathf.RoundToInt(_an.progress * 100).ToString() + "%";
+			ProgressLabel.text = "Loading... " + Mathf.RoundToInt(_loadOperation.progress * 100).ToString() + "%";
 			if(LoadingLight != null)
 			{
-				LoadingLight.intensity = _an.progress;
+				LoadingLight.intensity = _loadOperation.progress;
 			}
 		}
 		else
@@ -76,7 +76,7 @@ public class LevelLoader : MonoBehaviour
 	
 		if((_loadStart > 0) && (_loadStart < Time.time))
 		{
-			_an = SceneManager.LoadSceneAsync(Globals.NextLevelName);
+			_loadOperation = SceneManager.LoadSceneAsync(Globals.NextLevelName);
 			Globals.NextLevelName = null;
 			_loadStart = 0.0f;
 		}
