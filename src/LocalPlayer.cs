@@ -685,9 +685,8 @@ public class LocalPlayer
 		// GameData
 		if(idict.ContainsKey("GameData"))
 		{
-			object goa = idict["GameData"];
 			// gdp receives the deserialized object as it is.
-			gdp.Data = goa;
+			gdp.Data = idict["GameData"];
 		}
 		
 		
