@@ -40,7 +40,7 @@ public class Job
 			_name = (data[2] as string);
 			_weight = (int)((long)data[3]);
 			// Any nonzero value means a light truck.
-			_lightTruck = ((int)((long)data[4]) != 0 ? true : false);;
+			_lightTruck = ((int)((long)data[4]) != 0 ? true : false);
 			_trailer = (int)((long)data[5]);
 			_cargotype = (int)((long)data[6]);
 		}
