@@ -328,12 +328,14 @@ public class GameDataProperties : MonoBehaviour
 
         var textasset = Resources.Load(filename) as TextAsset;
 
+        filename = textasset.text;
+
         _podmap.Clear();
         _cat1pod.Clear();
         _cat2pod.Clear();
         _cat3pod.Clear();
 
-        var md = MiniJSONSS.Json.Deserialize(textasset.text) as IDictionary;
+        var md = MiniJSONSS.Json.Deserialize(filename) as IDictionary;
 
         foreach (var key in md.Keys)
         {
