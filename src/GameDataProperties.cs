@@ -596,13 +596,13 @@ public class GameDataProperties : MonoBehaviour
         return 0;
     }
 
-    public int AvailableItemCount(int funds, int fires)
+    public int AvailableItemCount(int funds, int patients)
     {
         int c = 0;
 
         foreach (var v in Vehicles)
         {
-            if (v.UnlockValue <= fires && v.Price <= funds)
+            if (v.UnlockValue <= patients && v.Price <= funds)
             {
                 ++c;
             }
