@@ -154,7 +154,7 @@ public class IWGameManager : CarGameManager
         IWClimate.Instance.enabled = false;
 
         if(GameData.PodData != null) {
-            IDictionary dict = GameData.PodData as IDictionary;
+            IDictionary dict = GameData.PodData;
             int now = SSTools.Seconds();
             if(dict.Contains("expatients")) {
                 IList patients = dict["expatients"] as IList;
@@ -299,7 +299,6 @@ public class IWGameManager : CarGameManager
         }
 
         if(_emergency != null) {
-            int lifeSupport = _emergency.LifeSupport;
             UpdateLifeSupport(_emergency.LifeSupport, _emergency.MaxLifeSupport);
         }
 
@@ -357,7 +356,7 @@ public class IWGameManager : CarGameManager
 
         var queue = _objectCache[key];
         if(queue.Count == 0) {
-            queue.Add(Instantiate(prefab, pos, rot) as GameObject);
+            queue.Add(Instantiate(prefab, pos, rot));
         }
 
         GameObject go = queue.Pop();
@@ -428,8 +427,6 @@ public class IWGameManager : CarGameManager
 
         #if PRO_VERSION
         IWManager.IWRouteData rd = args[1] as IWManager.IWRouteData;
-        int idx = (int)args[2];
-        int count = (int)args[3];
 
         IWFuelStation fs = dest.Asset as IWFuelStation;
         if(fs != null) {
@@ -751,9 +748,6 @@ public class IWGameManager : CarGameManager
 
         IWPlayer player = NGUITools.AddMissingComponent<IWPlayer>(_localVehicle);
 
-        Drivetrain dt = _localVehicle.GetComponent<Drivetrain>();
-        Axles ax = _localVehicle.GetComponent<Axles>();
-
         _vim = _localVehicle.GetComponent<VehicleInputManager>();
 
         GameMenuHelper gmh = GameMenuHelper.Instance;
@@ -815,8 +809,7 @@ public class IWGameManager : CarGameManager
     public void ChangeHeadlights()
     {
         if(_localVehicle) {
-            var vim = _vim;
-            bool active = vim.ChangeHeadlights();
+            bool active = _vim.ChangeHeadlights();
 
             if(active) {
                 GameMenuHelper gmh = GameMenuHelper.Instance;
@@ -1249,7 +1242,6 @@ public class IWGameManager : CarGameManager
             FuelTank ft = dt.fuelTanks[0];
             OverlayManager.Instance.DoCycle(() => {
                 UpdateWorldOrigin();
-                VehicleProperties vehicle = GameData.GetVehicle(_local.VehicleID);
                 _gmh.BuyFuel.Show(ft.tankCapacity, ft.currentFuel, _local.FuelPrice, _local.AdValue, _local.Ads.IsRewardedVideoReady(),
                     OnBuyFuelCallback, OnAdsFuelCallback, OnCancelFuelCallback);
             }, null);
@@ -1508,8 +1500,6 @@ public class IWGameManager : CarGameManager
 
             UpdateWorldOrigin();
 
-            IWPatient p = IWPatient.current;
-
             TrafficSystem ts = TrafficSystem.Instance();
             if(ts) {
                 ts.Suspend();
@@ -1571,8 +1561,6 @@ public class IWGameManager : CarGameManager
     private void ActivatePatientInHospital()
     {
         if(_emergency == null) { return; }
-
-        PatientObjectData pod = GameData.GetPatientObjectDataNum(_emergency.Number);
 
         Dictionary<string, object> pars = new Dictionary<string, object>();
         pars.Add("id", _local.ActiveProfile.ID);
@@ -1683,7 +1671,6 @@ public class IWGameManager : CarGameManager
         }
 
         int now = SSTools.Seconds();
-        int[] reset = new int[5];
         BetterList<PatientObjectData> coolDown = new BetterList<PatientObjectData>();
 
         // Figure out expired patients
