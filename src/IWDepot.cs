@@ -52,8 +52,6 @@ public class IWDepot : IWAsset
     {
         if (Time.time > _time)
         {
-            IWGameManager iwg = GameManager.Instance() as IWGameManager;
-
             _time = Time.time + 1.0f;
 
             IWPlayer p = IWPlayer.Instance;
