@@ -79,7 +79,7 @@ public class IWPatient : IWAsset
         base.Show(visible && _visible);
     }
 
-    public void Initialize(PatientObjectData fod)
+    public void Initialize(PatientObjectData pod)
     {
     }
 
